@@ -1,0 +1,7 @@
+namespace ValtaTo.Interfaces
+{
+	/// <summary>
+	/// Receives one line of result text per call.
+	/// </summary>
+	public delegate void ReportResultLineDelegate(string resultLine);
+}

@@ -4,7 +4,7 @@ namespace Cryptography
 {
     internal sealed class UsageTracker
     {
-        private static DateTime noDate;
+        private static DateTime noDate = DateTime.FromFileTime(0);
 
         internal SoftwareLicense Store;
 

@@ -12,8 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms.Integration;
-using ValtaTo.CodeWriters.PerInstall;
-using TestApplication;
 
 namespace ValtaTo.Common
 {

@@ -2,14 +2,8 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Runtime.CompilerServices;
-using ValtaTo.Project.Common;
-using ValtaTo.CodeInjection.Standard;
-using ValtaTo.CodeGeneration.Csharp.Common;
 using ValtaTo.DataSources.Common;
-using ValtaTo.DatabaseSchema.Common;
 using ValtaTo.Interfaces;
-using ValtaTo.Wizards.Components;
-using ValtaTo.Project;
 
 namespace ValtaTo.Common {
     /// <summary>

@@ -2,15 +2,9 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using ValtaTo.Base;
 using ValtaTo.Common;
-using ValtaTo.Common.Data;
 using System.Runtime.CompilerServices;
 using COM=System.Runtime.InteropServices.ComTypes;
-using ValtaTo.Properties;
-using ValtaTo.Common.SqlParserRedux;
-using ValtaTo.Common.SqlParserRedux.Parsing;
-using ValtaTo.Common.Db.Schema;
 
 
 namespace ValtaTo.Common

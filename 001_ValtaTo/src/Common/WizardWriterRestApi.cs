@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
-using Enums = ValtaTo.Common.Enums;
-using ValtaTo.SharedClasses;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Windows.Forms;

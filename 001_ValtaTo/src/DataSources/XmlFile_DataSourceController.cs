@@ -16,7 +16,6 @@ using Microsoft.Win32;
 
 using ValtaTo.DataSources.Common;
 using ValtaTo.Interfaces;
-using Enums = ValtaTo.Common.Enums;
 using ValtaTo.Common;
 using ValtaTo.DataSources.SchemaProviders;
  

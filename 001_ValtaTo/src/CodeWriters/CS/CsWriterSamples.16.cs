@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using ValtaTo.Common;
 using ValtaTo.Interfaces;
-using ValtaTo.DataObjects;
 using ValtaTo.DataSources.Common;
 
 namespace ValtaTo.CodeWriters.CS

@@ -6,7 +6,6 @@ namespace ValtaTo.CodeWriters.CS
     using ValtaTo.Interfaces;
     using ValtaTo.DataSources.Common;
     using ValtaTo.Common;
-    using ValtaTo.UserControls;
 
     public sealed partial class CsWriterSamples : CsWriterBase, IWriterSamples
     {

@@ -1,8 +1,6 @@
 using ValtaTo.Common;
-using ValtaTo.CodeWriters.Support;
 using ValtaTo.DataSources.Common;
 using ValtaTo.Interfaces;
-using ValtaTo.Resources;
 
 namespace ValtaTo.CodeWriters.CS
 {

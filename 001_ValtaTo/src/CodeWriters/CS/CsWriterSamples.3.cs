@@ -9,7 +9,7 @@ using ValtaTo.DataSources.Common;
 
 namespace ValtaTo.CodeWriters.CS
 {
-	public sealed partial class CsWriterSamples : CodeWriters.CS.CsWriterBase, IWriterSamples
+	public sealed partial class CsWriterSamples : CsWriterBase, IWriterSamples
 	{
 		#region WinForm Sample Files
 

@@ -5,7 +5,6 @@ using System.ComponentModel;
 
 using ValtaTo.Common;
 using ValtaTo.Interfaces;
-using ValtaTo.Enumerations;
 using ValtaTo.DataSources;
 using ValtaTo.DataSources.Common;
 

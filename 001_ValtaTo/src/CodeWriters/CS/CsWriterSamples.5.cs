@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using MySql.Data.MySqlClient;
-using Oracle.DataAccess.Client;
 using System.Xml;
 using ValtaTo.Common;
 using ValtaTo.DataSources.Common;

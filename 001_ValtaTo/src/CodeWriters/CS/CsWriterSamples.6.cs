@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 
 using ValtaTo.Common;
-using ValtaTo.Wizard;
 
 namespace ValtaTo.CodeWriters.CS
 {

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValtaTo.DataSources.Common;
-using ValtaTo.DataSources.Common.Database.Access;
 using ValtaTo.Interfaces;
 using ValtaTo.Common;
-using ValtaTo.DataSources.Common.BObjects;
 
 namespace ValtaTo.CodeWriters.CS
 {

@@ -5,10 +5,7 @@ using System.Collections;
 
 using ValtaTo;
 using ValtaTo.Interfaces;
-using ValtaTo.DataSources.DatabaseSchema;
 using ValtaTo.DataSources.Common;
-using ValtaTo.DataSources.Common.CodeComponents;
-using ValtaTo.DataSources.Database.DataObjects;
 using ValtaTo.Common;
 
 namespace ValtaTo.CodeWriters.CS

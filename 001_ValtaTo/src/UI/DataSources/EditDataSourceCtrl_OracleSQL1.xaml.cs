@@ -1,5 +1,5 @@
 using ValtaTo.Interfaces;
-using Enums;
+using ValtaTo.Enums;
 using System;
 using System.Windows;
 using System.Windows.Controls;

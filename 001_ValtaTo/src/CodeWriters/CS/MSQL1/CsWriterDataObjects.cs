@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ValtaTo.Common;
 using ValtaTo.Enums;
 using ValtaTo.Interfaces;
-using ValtaTo.FileUtilities;
 using ValtaTo.DataSources;
 using ValtaTo.DataSources.Common;
 

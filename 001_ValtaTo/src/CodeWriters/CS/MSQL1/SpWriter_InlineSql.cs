@@ -1,4 +1,3 @@
-using ValtaTo.Entities;
 using ValtaTo.Common;
 using ValtaTo.Interfaces;
 using ValtaTo.DataSources;

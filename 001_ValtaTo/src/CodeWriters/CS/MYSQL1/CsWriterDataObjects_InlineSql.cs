@@ -7,7 +7,7 @@ using ValtaTo.Interfaces;
 using ValtaTo.DataSources;
 using ValtaTo.DataSources.Common;
 using ValtaTo.Common;
-using ValtaTo.Common.Enums;
+using ValtaTo.Enums;
 
 namespace ValtaTo.CodeWriters.CS.MYSQL1
 {

@@ -6,7 +6,7 @@ namespace ValtaTo.CodeWriters.CS.OracleSQL1
     using ValtaTo.Interfaces;
     using System;
     using System.Collections.Generic;
-    using static ValtaTo.Enums;
+    using OperationTypeCode = ValtaTo.Enums.OperationTypeCode;
 
     public sealed class OracleSpWriter
     {

@@ -32,8 +32,8 @@ namespace ValtaTo.Common
             int tempDaysLeft;
             bool isRegistered, isPersonalEdition, isProfEdition;
             string licenseInfo;
-            // EvaluationScenario reports the invalid case as true, so isValid is its negation. The
-            // licence is marked as a trial only when it is neither valid nor registered.
+            // EvaluationScenario returns true when use is allowed (as MainCtrl reads it), so isValid
+            // holds its negation. The licence is a trial when use is allowed and none is registered.
             bool isValid = !Scenarios.EvaluationScenario(out isRegistered, out isProfEdition, out isPersonalEdition, out tempDaysLeft, out licenseInfo);
             this.license = new License(!isValid && !isRegistered, isProfEdition, isPersonalEdition, tempDaysLeft, licenseInfo);
         }

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Cryptography;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace ValtaTo.Common
 {
     /// <summary>

@@ -24,7 +24,7 @@ namespace Tests
         public static string Run(string dir, string args, out int exitCode)
         {
             var psi = new ProcessStartInfo("mono", "Preq.exe \"" + args + "\"")
-            { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true };
+            { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
             psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(dir, "registry");
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             var repo = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Preq).Assembly.Location), "../../../.."));
@@ -32,14 +32,15 @@ namespace Tests
             using (var p = Process.Start(psi))
             {
                 p.StandardInput.Close();
-                var output = p.StandardOutput.ReadToEnd();
+                var error = p.StandardError.ReadToEndAsync();
+                var output = p.StandardOutput.ReadToEnd() + error.Result;
                 p.WaitForExit();
                 exitCode = p.ExitCode;
                 return output;
             }
         }
 
-        public static string Run(string dir, string args) { int rc; var o = Run(dir, args, out rc); Assert.Equal(0, rc); return o; }
+        public static string Run(string dir, string args) { int rc; var o = Run(dir, args, out rc); Assert.True(rc == 0, o); return o; }
 
         /// <summary>A program that records the arguments it was started with in ran.txt beside it.</summary>
         public static string Recorder(string dir, string name)

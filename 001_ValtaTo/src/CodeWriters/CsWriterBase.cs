@@ -65,7 +65,7 @@ namespace ValtaTo.CodeWriters
         /// <summary>
         /// Returns variable name in cammel case from property name (EmployeeID becomes _employeeID or EmployeeID becomes _employeeID)
         /// </summary>
-        public static string CsVariableName(string fieldName, bool startLower)
+        public static string CsVariableName(string fieldName, bool startLower = true)
         {
             // A name with no lower-case letters, e.g. "EMPID", is lowered to "empid" so that
             // title-casing can act on it. Mixed-case names are passed through unchanged.
@@ -85,7 +85,7 @@ namespace ValtaTo.CodeWriters
         /// A "?" in the BO variable type, e.g. "int?", marks a nullable value, so ".Value" is
         /// appended to unwrap it in the generated expression.
         /// </summary>
-        public string CsVariableNameNullableBOType(IEntityField entityField, bool startLower)
+        public string CsVariableNameNullableBOType(IEntityField entityField, bool startLower = true)
         {
             if (entityField.CsBOVariableDataType.Contains("?"))
                 return CsVariableName(entityField.FieldName, startLower) + ".Value"; 

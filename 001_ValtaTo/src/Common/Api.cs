@@ -107,7 +107,7 @@ namespace ValtaTo.Common
                 }
 
                 // copy the excape filenames to the code writer
-                StreamEscapedWriter.EscapedFilenames = new List<string>(m_Settings.SelectedProject.GeneralSettings.EscapedFilenames);
+                StreamEscapedWriter.EscapedFilenames = FilePathUtilities.GetFromRootRelativePath(m_Settings.SelectedProject.GeneralSettings.EscapedFilenames, m_Settings.SolutionLocation).ToList();
 
             }
             catch (Exception ex)

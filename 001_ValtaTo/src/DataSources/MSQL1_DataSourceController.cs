@@ -67,6 +67,14 @@ namespace ValtaTo.DataSources
         #region Constructors
 
         /// <summary>
+        /// A new source for the editor: default general settings and the SQL Server converter.
+        /// </summary>
+        public MSQL1_DataSourceController(string rootFolder)
+            : this(rootFolder, new GeneralSettings2(), CodeWriters.CodeWriterFactory.GetFieldTypeConverter(Enums.DataSourceType.MSSQLSERVER, Enums.CodeLanguage.CS))
+        {
+        }
+
+        /// <summary>
         /// Constructor
         /// </summary>
         public MSQL1_DataSourceController(string rootFolder, IGeneralSettings generalSettings2, IFieldTypeConverter fieldTypeConverter)

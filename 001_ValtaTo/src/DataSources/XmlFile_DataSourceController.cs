@@ -74,6 +74,11 @@ namespace ValtaTo.DataSources
 
 		#region CTOR
 
+		public XmlFile_DataSourceController(string rootFolder)
+			: this(rootFolder, new GeneralSettings2(), null)
+		{
+		}
+
 		public XmlFile_DataSourceController( string rootFolder, IGeneralSettings generalSettings, 
 											 IFieldTypeConverter fieldTypeConverter)
 		{

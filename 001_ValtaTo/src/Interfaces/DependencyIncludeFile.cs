@@ -19,6 +19,11 @@ namespace ValtaTo.Interfaces
         /// </summary>
         private DependencyFileType _dependentFileType = DependencyFileType.Content;
 
+        public DependencyIncludeFile(string includeFile)
+        {
+            _fileName = includeFile;
+        }
+
         /// <summary>
         /// The include type is not set here and keeps its default value.
         /// </summary>

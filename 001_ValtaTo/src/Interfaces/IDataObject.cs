@@ -15,6 +15,10 @@ namespace ValtaTo.Interfaces
 		IEntity					Entity { get; }
 		string					StrippedEntityName { get; }
 		List<IDataObjectOperation> Operations { get; }
+		bool					HasForeignKeys { get; }
+		List<string>			ForeignKeys { get; }
+		bool					HasSinglePrimaryKey { get; }
+		string					SinglePrimaryKey { get; }
 
 		bool HasOperation(Enums.OperationTypeCode opType);
 

@@ -8,7 +8,7 @@ namespace ValtaTo.Interfaces
 		/// <summary>
 		/// includeFiles and subTypes are both passed as arrays for one project file.
 		/// </summary>
-		void IncludeCompileFiles(string projectFile, string[] includeFiles, string[] subTypes);
+		void IncludeCompileFiles(string projectFile, string[] includeFiles, string[] subTypes = null);
 		void IncludeContentFiles(string projectFile, string[] includeFiles, bool copyToOutput = false);
 		void IncludePageDesignerFiles(string projectFile, string[] includeFiles);
 		/// <summary>
@@ -16,11 +16,11 @@ namespace ValtaTo.Interfaces
 		/// dependencyFileType.
 		/// </summary>
 		void IncludeFiles(string projectFile, string includeFile, DependencyFileType includeFileType, string dependentOnContentFile, DependencyFileType dependencyFileType);
-		void IncludeReferenceAssemblies(string projectFile, string[] referenceAssemblies);
+		void IncludeReferenceAssemblies(string projectFile, params string[] referenceAssemblies);
 		/// <summary>
 		/// Same as the overload above, plus a specificVersionFlag string.
 		/// </summary>
 		void IncludeReferenceAssemblies(string projectFile, string[] referenceAssemblies, string specificVersionFlag);
-		void IncludeReferenceProjects(string projectFile, string[] referenceProjectFileNames);
+		void IncludeReferenceProjects(string projectFile, params string[] referenceProjectFileNames);
 	}
 }

@@ -289,7 +289,7 @@ function getformvalues()
         {
             LinkedProjectSettingsMvc mvcProject = (LinkedProjectSettingsMvc)projectDef.LinkedProject(LinkedProjectType.Mvc);
             LinkedProjectSettingsWcf wcfProject = (LinkedProjectSettingsWcf)projectDef.LinkedProject(LinkedProjectType.Wcf);
-            string wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
+            bool wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
             int pkCount = 0;
             bool isNotSinglePK = false;
 
@@ -399,7 +399,7 @@ $@"
         {
             LinkedProjectSettingsMvc mvcProject = (LinkedProjectSettingsMvc)projectDef.LinkedProject(LinkedProjectType.Mvc);
             LinkedProjectSettingsWcf wcfProject = (LinkedProjectSettingsWcf)projectDef.LinkedProject(LinkedProjectType.Wcf);
-            string wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
+            bool wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
             streamWriter.WriteLine(
 @"
 /*UnitOfWork Implementation - UnitOfWorkImp.cs*/
@@ -500,7 +500,7 @@ namespace " + mvcProject.ProjectNamespace + @".SampleApiControllers
         {
             LinkedProjectSettingsMvc mvcProject = (LinkedProjectSettingsMvc)projectDef.LinkedProject(LinkedProjectType.Mvc);
             LinkedProjectSettingsWcf wcfProject = (LinkedProjectSettingsWcf)projectDef.LinkedProject(LinkedProjectType.Wcf);
-            string wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
+            bool wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
             streamWriter.WriteLine(
 @"
 /*UnitOfWork Implementation - UnitOfWorkImp.cs*/

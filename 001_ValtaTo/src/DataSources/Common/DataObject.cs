@@ -35,7 +35,7 @@ namespace ValtaTo.DataSources.Common
         {
         }
 
-        public DataObject(IDataOperationNamer dataOperationNamer, IDAOPreferences preferences, DbEntity dbEntity, IEntityField errorCodeField, IEntityField errorMsgField, IEntityField concurrencyField, bool manageConcurrency, bool selected)
+        public DataObject(IDataOperationNamer dataOperationNamer, IDAOPreferences preferences, DbEntity dbEntity, IEntityField errorCodeField, IEntityField errorMsgField, IEntityField concurrencyField, bool manageConcurrency, bool selected = false)
         {
             _dataOperationNamer = dataOperationNamer;
             _errorCodeField = errorCodeField;

@@ -145,7 +145,7 @@ namespace Tests
             using (var running = Process.Start(new ProcessStartInfo(Path.Combine(dir, program), "30") { UseShellExecute = false }))
             {
                 try { Assert.Contains(notice, Preq.Run(dir, command)); }
-                finally { running.Kill(); }
+                finally { running.Kill(); running.WaitForExit(); }
             }
         }
     }

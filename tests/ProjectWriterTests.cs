@@ -1,8 +1,14 @@
 using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using ValtaTo.CodeWriters;
+using ValtaTo.CodeWriters.CS.MSQL1;
+using ValtaTo.Common;
+using ValtaTo.DataSources;
+using ValtaTo.DataSources.Common;
 using ValtaTo.Interfaces;
 using Xunit;
 
@@ -90,6 +96,53 @@ public class ProjectWriterTests
         XElement config = XDocument.Load(proj).Root.Descendants("Content").Single();
         Assert.Equal("generated.config", (string)config.Attribute("Update"));
         Assert.Contains("<TargetFramework>netcoreapp2.1</TargetFramework>", File.ReadAllText(proj));
+        Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void SqlServerInlineWriterPutsTheQueriesIntoTheDataClasses()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "il" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        var conv = new MSQL1FieldTypeConverter();
+        var ds = new MSQL1_DataSourceController(dir, new GeneralSettings2(), conv) { DataSourceName = "Shop" };
+        ds.DAOPreferences.SPReturnErrorCode = true;
+        var entity = new DbEntity("sales", "tbl_order", "BASE TABLE") { Fields = new List<IEntityField> {
+            new DbEntityField(conv) { FieldName = "order_id", DataType = "int", IsPrimaryKey = true, IsIdentity = true, Length = 4, ByteLength = 4, Ordinal = 1 },
+            new DbEntityField(conv) { FieldName = "customer_id", DataType = "int", IsForeignKey = true, Length = 4, ByteLength = 4, Ordinal = 2 },
+            new DbEntityField(conv) { FieldName = "note", DataType = "nvarchar", IsNullable = true, Length = 50, ByteLength = 100, Ordinal = 3 } } };
+        var order = new DataObject(ds, ds.DAOPreferences, entity, conv.CreateErrorCodeField(), null, null, false);
+        order.LoadOperationCollection(true);
+        order.Selected = true;
+        ds.BusinessObjectCollection.Add(new BusinessObject(ds.BOPreferences, order));
+        var files = new List<string>();
+        var todo = new List<ThingsToDoMessage>();
+
+        new CsWriterDataObjects_InlineSql(new SpWriter_InlineSql()).WriteDataLayerClasses(ds, line => { }, ref files, ref todo, false);
+
+        // no procedure script: the SQL goes into the class as InlineProcs text run as a text command
+        Assert.False(File.Exists(ds.ScriptOutputFileName));
+        Assert.DoesNotContain(todo, t => t.IsDatabaseUpdate);
+        Assert.Contains(files, f => f.EndsWith("DAOOrder.cs"));
+        string code = File.ReadAllText(Path.Combine(dir, "DAOOrder.cs"));
+        Assert.DoesNotContain("StoredProcedure", code);
+        Assert.DoesNotContain("whereClause", code);
+        Assert.Contains("command.CommandText = InlineProcs.ctpr_tbl_order_SelectOne;", code);
+        Assert.Contains("command.CommandText = GetSelectionCriteria(InlineProcs.ctpr_tbl_order_SelectAllByCriteria, null, listCriterion, listOrder, dataSkip, dataTake);", code);
+        Assert.Contains("command.CommandText = GetSelectionCriteria(InlineProcs.ctpr_tbl_order_SelectAllByCriteriaCount, null, listCriterion, null);", code);
+        Assert.Contains("\t\tinternal static string ctpr_tbl_order_InsertOne = @\"", code);
+        Assert.Contains("\t\t\tFROM [sales].[tbl_order]\n\t\t\t##CRITERIA##", code.Replace("\r", ""));
+        string selectOne = code.Substring(code.IndexOf("ctpr_tbl_order_SelectOne = @"));
+        Assert.Contains("FROM [sales].[tbl_order]\n\t\t\tWHERE \n\t\t\t[order_id] = @order_id", selectOne.Substring(0, selectOne.IndexOf("\";")).Replace("\r", ""));
+        // the identity and error code come back through output parameters of the text batch
+        Assert.Contains("\t\t\tSELECT @ErrorCode = @@ERROR", code);
+        Assert.Contains("_orderId\t\t\t\t\t = Convert.IsDBNull(command.Parameters[\"@order_id\"].Value)", code);
+
+        // the generated data layer compiles
+        var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromFile(
+            new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Xml.dll", "System.Configuration.dll" }, Path.Combine(dir, "Shop.dll")),
+            Directory.GetFiles(dir, "*.cs", SearchOption.AllDirectories));
+        Assert.Empty(result.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ToString()));
         Directory.Delete(dir, true);
     }
 }

@@ -52,7 +52,8 @@ namespace ValtaTo.Common
                 startInfo.UseShellExecute = false;
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 startInfo.CreateNoWindow = true;
-                startInfo.FileName = exe;
+                // Unquoted: Mono looks the quoted name up as a file; .NET quotes it itself.
+                startInfo.FileName = zipExe;
                 startInfo.Arguments = args;
 
                 var process = new Process();
@@ -308,6 +309,53 @@ namespace ValtaTo.Common
                 File.WriteAllText(projFileName, content);
                 return;
             }
+        }
+
+        /// <summary>
+        /// Writes a one-project template (as the class library wizard does): the stub folder and
+        /// project become projectName, the stub name is replaced in the project file and in
+        /// filesToUpdate, and the template GUID gets a new one.
+        /// </summary>
+        protected static string WriteSingleProject(string workingFolder, string projectName, bool createSolutionFolder, bool isNewSolution, Enums.Environment env,
+            string zipFileName, string stubName, string projectGuid, string[] filesToUpdate, ref string projectPaths)
+        {
+            string parentFolder = workingFolder + (createSolutionFolder ? "\\" + projectName : "");
+            DirectoryInfo projectRoot = new DirectoryInfo(parentFolder);
+            if (createSolutionFolder && projectRoot.Exists)
+                throw new Exception("Error creating project. Folder already exists on disk. Please select a different project name or location");
+            try
+            {
+                if (!projectRoot.Exists)
+                    projectRoot.Create();
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("Error creating project. Error creating folder: " + projectRoot + ". Possible invalid foldername", ex);
+            }
+
+            CopyAndExtractMultiTierSample(GetZipExe(), GetMultiWizardZipFile(zipFileName), parentFolder);
+
+            string[] guidConcats = { projectGuid + "|" + Guid.NewGuid().ToString().ToUpper() };
+            string folderNew = parentFolder + "\\" + projectName;
+            projectPaths = folderNew + "\\" + projectName + ".csproj";
+            Directory.Move(parentFolder + "\\" + stubName, folderNew);
+            File.Move(folderNew + "\\" + stubName + ".csProj", projectPaths);
+            foreach (string fileName in filesToUpdate)
+            {
+                string filePath = folderNew + "\\" + fileName;
+                File.WriteAllText(filePath, Regex.Replace(File.ReadAllText(filePath), stubName, projectName));
+            }
+            File.WriteAllText(projectPaths, Regex.Replace(File.ReadAllText(projectPaths), stubName, projectName));
+            ReplaceGuids(new string[] { projectPaths }, guidConcats);
+            DowngradeProjectToVersion(projectPaths, env);
+
+            string solutionFileName = UpdateSolutionNamespace(parentFolder, stubName, projectName, guidConcats, env);
+            if (!isNewSolution)
+            {
+                File.Delete(solutionFileName);
+                solutionFileName = string.Empty;
+            }
+            return solutionFileName;
         }
 
         protected static string GetMultiWizardZipFile(string wizardFileName)

@@ -14,7 +14,7 @@ namespace ValtaTo.Common
         private const string MultiTierTemplateZipFile = @"\WizardClassLib.zip";
 
         // project type guid constants
-        private const string CLASS_LIB_PROJECT_GUID = "4546ccb3-8b28-4e53-946a-a50d0b5530b6";
+        private const string CLASS_LIB_PROJECT_GUID = "4546CCB3-8B28-4E53-946A-A50D0B5530B6";
 
         public WizardWriterClassLib ()
         {

@@ -99,11 +99,11 @@ namespace ValtaTo.Common
 				Console.WriteLine("Removing data layer project..");
 				// The solution file is still untouched here, so the removed projects are matched
 				// by their template GUIDs.
-				RemoveDataProject(GeneratedProjectFolder, ProjectName, "CodeTriggerMicroserviceWizardSolution", DataProjectGuid);
+				RemoveDataProject(GeneratedProjectFolder, ProjectName, ProjectName + "Solution", DataProjectGuid);
 				Console.WriteLine("Removing data layer project");
 
 				Console.WriteLine("Removing business layer project..");
-				RemoveBusinessProject(GeneratedProjectFolder, ProjectName, "CodeTriggerMicroserviceWizardSolution", BusinessProjectGuid);
+				RemoveBusinessProject(GeneratedProjectFolder, ProjectName, ProjectName + "Solution", BusinessProjectGuid);
 				Console.WriteLine("Removing data layer project");
 
 				Console.WriteLine("Removing business layer project reference");

@@ -21,7 +21,7 @@ namespace ValtaTo.Common
         /// Placeholder name used throughout the template files and folders; it is replaced by the
         /// solution name.
         /// </summary>
-        private const string WizardStubName = "ObraLiaRestApiWizard";
+        private const string WizardStubName = "CodeTriggerRestApiWizard";
         private const string WizardZipFile = "\\WizardRestApi.zip";
         /// <summary>
         /// These template GUIDs are paired with fresh GUIDs per run in UpdateProjectFiles.
@@ -139,13 +139,13 @@ namespace ValtaTo.Common
                 Console.WriteLine("Removing data layer project..");
                 //remove Data project
                 RemoveDataProject(extractLocation,
-                    WizardStubName, "ObraLiaRestApiWizardSolution", MvcProjectGuid);
+                    WizardStubName, WizardStubName + "Solution", MvcProjectGuid);
                 Console.WriteLine("Removing data layer project");
 
                 Console.WriteLine("Removing business layer project..");
                 //remove Business project
                 RemoveBusinessProject(extractLocation,
-                    WizardStubName, "ObraLiaRestApiWizardSolution", BusinessProjectGuid);
+                    WizardStubName, WizardStubName + "Solution", BusinessProjectGuid);
                 Console.WriteLine("Removing data layer project");
 
                 Console.WriteLine("Removing business layer project reference");
@@ -226,7 +226,7 @@ namespace ValtaTo.Common
             //replace the namespace name in the solution
             File.WriteAllText(extractLocation + "\\" + newName,
                 Regex.Replace(File.ReadAllText(extractLocation + "\\" + newName)
-                , ".RestApi", ".Mvc"));
+                , "\\.RestApi", ".Mvc"));
             ReplaceGuids(new string[] { extractLocation + "\\" + newName },
                 guidConcats);
 
@@ -337,7 +337,7 @@ namespace ValtaTo.Common
             {
                 // Order matters here. The first pass turns "<stub>.RestApi" into "<stub>.Mvc", and
                 // the second turns the stub into solutionName. For solution "Foo",
-                // "ObraLiaRestApiWizard.RestApi" becomes "Foo.Mvc".
+                // "<stub>.RestApi" becomes "Foo.Mvc".
                 File.WriteAllText(destinationFolder + "\\" + fileName,
                     Regex.Replace(File.ReadAllText(destinationFolder + "\\" + fileName)
                     , stubName + ".RestApi", stubName + ".Mvc"));

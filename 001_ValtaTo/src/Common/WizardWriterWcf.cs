@@ -125,13 +125,17 @@ namespace ValtaTo.Common
       Console.WriteLine(@"Updating wcf layer project file");
       // The first assignment replaces whatever projectPaths held. Later layers are appended with
       // "|", in the order Wcf, data, business, Web, Wpf.
-      projectPaths = UpdateWcfNamespace(targetFilenameBase, sourceNamespace, targetNamespace, createGuids,
+      projectPaths = "";
+      if (multiWcfProject)
+        projectPaths = UpdateWcfNamespace(targetFilenameBase, sourceNamespace, targetNamespace, createGuids,
         environment,
-        portNumber, safeWcfName);
+        portNumber, safeWcfName) + "|";
+      else
+        RemoveProjectFromSolution(targetFilenameBase, sourceNamespace, "CodeTriggerMultiWizardSolution");
       Console.WriteLine(@"Updated wcf layer project file");
 
       Console.WriteLine(@"Updating data layer project file");
-      projectPaths = projectPaths + "|" + UpdateDataLayerNamespace(targetFilenameBase, sourceNamespace, targetNamespace,
+      projectPaths = projectPaths + UpdateDataLayerNamespace(targetFilenameBase, sourceNamespace, targetNamespace,
                        createGuids,
                        environment);
       Console.WriteLine(@"Updated data layer project file");
@@ -338,7 +342,7 @@ namespace ValtaTo.Common
           Regex.Replace(File.ReadAllText(newWpfFolderName + "\\" + findInFile), "65040", portNumber));
       }
 
-      ReplaceGuids(new[] { newWpfFolderName + "\\" + newWcfCsProjPath }, createGuids);
+      ReplaceGuids(new[] { newWpfFolderName + "\\" + newWcfCsProjPath, newWpfFolderName + "\\" + newWcfWithWcfCsProjPath }, createGuids);
 
       // When set, the _Wcf project file and App_Wcf.config replace the plain ones. File.Move will
       // not overwrite, so each target is deleted first.
@@ -441,7 +445,7 @@ namespace ValtaTo.Common
         @"Account\Register.aspx",
         @"Account\OpenAuthProviders.ascx.designer.cs",
         @"Account\OpenAuthProviders.ascx.cs",
-        @"Account\OpenAuthProviders.ascx.",
+        @"Account\OpenAuthProviders.ascx",
         @"Account\Manage.aspx.designer.cs",
         @"Account\Manage.aspx.cs",
         @"Account\Manage.aspx",
@@ -471,7 +475,7 @@ namespace ValtaTo.Common
         File.WriteAllText(newWcfFolderName + "\\" + findInFile,
           Regex.Replace(File.ReadAllText(newWcfFolderName + "\\" + findInFile), "65040", portNumber));
       }
-      ReplaceGuids(new[] { newWcfFolderName + "\\" + newWcfCsProjPath }, createGuids);
+      ReplaceGuids(new[] { newWcfFolderName + "\\" + newWcfCsProjPath, newWcfFolderName + "\\" + newWcfWithWcfCsProjPath }, createGuids);
 
       // When set, the _Wcf project file and Web.config variant take the plain names. The deletes
       // are needed because File.Move fails on an existing target.

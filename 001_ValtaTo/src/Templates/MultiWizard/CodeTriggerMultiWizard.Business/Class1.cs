@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Business
+{
+    public class Class1
+    {
+    }
+}

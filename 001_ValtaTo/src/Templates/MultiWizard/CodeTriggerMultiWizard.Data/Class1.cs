@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Data
+{
+    public class Class1
+    {
+    }
+}

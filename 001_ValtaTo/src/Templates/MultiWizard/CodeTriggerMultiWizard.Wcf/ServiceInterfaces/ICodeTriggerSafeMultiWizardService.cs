@@ -1,0 +1,11 @@
+using System.ServiceModel;
+
+namespace CodeTriggerMultiWizard.Wcf.ServiceInterfaces
+{
+    [ServiceContract]
+    public interface ICodeTriggerSafeMultiWizardService
+    {
+        [OperationContract]
+        string Ping();
+    }
+}

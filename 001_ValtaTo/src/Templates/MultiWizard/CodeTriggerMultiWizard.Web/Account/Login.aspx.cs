@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Web.Account
+{
+    public partial class Login : System.Web.UI.Page
+    {
+    }
+}

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" AutoEventWireup="true" CodeBehind="OpenAuthProviders.ascx.cs" Inherits="CodeTriggerMultiWizard.Web.Account.OpenAuthProviders" %>

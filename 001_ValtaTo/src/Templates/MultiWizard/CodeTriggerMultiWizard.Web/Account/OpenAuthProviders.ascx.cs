@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Web.Account
+{
+    public partial class OpenAuthProviders : System.Web.UI.UserControl
+    {
+    }
+}

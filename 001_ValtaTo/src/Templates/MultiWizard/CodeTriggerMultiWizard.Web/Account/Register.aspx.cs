@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Web.Account
+{
+    public partial class Register : System.Web.UI.Page
+    {
+    }
+}

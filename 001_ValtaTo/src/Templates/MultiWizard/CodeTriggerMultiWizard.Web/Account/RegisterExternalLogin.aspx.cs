@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Web.Account
+{
+    public partial class RegisterExternalLogin : System.Web.UI.Page
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Web
+{
+    public partial class ViewSwitcher
+    {
+    }
+}

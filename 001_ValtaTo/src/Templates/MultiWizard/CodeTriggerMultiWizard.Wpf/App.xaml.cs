@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Wpf
+{
+    public partial class App : System.Windows.Application
+    {
+    }
+}

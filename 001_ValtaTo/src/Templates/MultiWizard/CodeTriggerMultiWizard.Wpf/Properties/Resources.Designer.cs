@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Wpf.Properties
+{
+    public class Resources
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CodeTriggerMultiWizard.Wpf.Properties
+{
+    public sealed partial class Settings : System.Configuration.ApplicationSettingsBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ObraLiaAspCore2Wizard.Business
+{
+    public class Class1
+    {
+    }
+}

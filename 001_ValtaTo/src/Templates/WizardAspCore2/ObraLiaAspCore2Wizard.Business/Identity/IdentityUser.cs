@@ -1,0 +1,6 @@
+namespace ObraLiaAspCore2Wizard.Business.Identity
+{
+    public class IdentityUser
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ObraLiaAspCore2Wizard.Data
+{
+    public class Class1
+    {
+    }
+}

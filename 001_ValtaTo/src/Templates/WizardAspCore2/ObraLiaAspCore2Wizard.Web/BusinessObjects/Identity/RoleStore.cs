@@ -1,0 +1,6 @@
+namespace ObraLiaAspCore2Wizard.BusinessObjects.Identity
+{
+    public class RoleStore
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ObraLiaAspCore2Wizard.Web.Controllers
+{
+    public class AccountController
+    {
+    }
+}

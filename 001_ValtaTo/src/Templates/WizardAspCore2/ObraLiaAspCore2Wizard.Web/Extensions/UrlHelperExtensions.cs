@@ -1,0 +1,6 @@
+namespace ObraLiaAspCore2Wizard.Web.Extensions
+{
+    public static class UrlHelperExtensions
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ObraLiaAspCore2Wizard.Web
+{
+    public class Program
+    {
+        public static void Main(string[] args)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ObraLiaAspCore2Wizard.Web
+{
+    public class Startup
+    {
+        public bool UseIdentity { get { return false; } }
+    }
+}

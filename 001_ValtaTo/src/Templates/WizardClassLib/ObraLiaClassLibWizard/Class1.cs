@@ -1,0 +1,6 @@
+namespace ObraLiaClassLibWizard
+{
+    public class Class1
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CodeTriggerMicroServiceWizard.Business
+{
+    public class Class1
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CodeTriggerMicroServiceWizard.Data
+{
+    public class Class1
+    {
+    }
+}

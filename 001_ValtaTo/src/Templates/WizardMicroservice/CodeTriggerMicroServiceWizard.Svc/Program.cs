@@ -1,0 +1,10 @@
+namespace CodeTriggerMicroServiceWizard.Svc
+{
+    public class Program
+    {
+        public static void Main(string[] args)
+        {
+            new Service().Run();
+        }
+    }
+}

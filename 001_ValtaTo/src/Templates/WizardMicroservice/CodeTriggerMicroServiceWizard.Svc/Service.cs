@@ -1,0 +1,9 @@
+namespace CodeTriggerMicroServiceWizard.Svc
+{
+    public class Service
+    {
+        public void Run()
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace CodeTriggerNetCore2ClassLibWizard
+{
+    public class Class1
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CodeTriggerRestApiWizard.Business
+{
+    public class Class1
+    {
+    }
+}

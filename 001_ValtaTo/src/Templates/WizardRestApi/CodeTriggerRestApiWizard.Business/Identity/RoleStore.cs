@@ -1,0 +1,6 @@
+namespace CodeTriggerRestApiWizard.Business.Identity
+{
+    public class RoleStore
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CodeTriggerRestApiWizard.Business.Interfaces
+{
+    public interface IUnitOfWork
+    {
+    }
+}

@@ -1,0 +1,5 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("CodeTriggerRestApiWizard.Business")]
+[assembly: AssemblyProduct("CodeTriggerRestApiWizard.Business")]
+[assembly: AssemblyVersion("1.0.0.0")]

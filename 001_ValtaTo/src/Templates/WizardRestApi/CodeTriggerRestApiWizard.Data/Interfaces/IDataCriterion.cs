@@ -1,0 +1,6 @@
+namespace CodeTriggerRestApiWizard.Data.Interfaces
+{
+    public interface IDataCriterion
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CodeTriggerRestApiWizard.RestApi
+{
+    public class WebApiConfig
+    {
+    }
+}

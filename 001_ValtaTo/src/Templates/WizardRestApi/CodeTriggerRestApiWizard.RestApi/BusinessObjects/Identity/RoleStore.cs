@@ -1,0 +1,6 @@
+namespace CodeTriggerRestApiWizard.BusinessObjects.Identity
+{
+    public class RoleStore
+    {
+    }
+}

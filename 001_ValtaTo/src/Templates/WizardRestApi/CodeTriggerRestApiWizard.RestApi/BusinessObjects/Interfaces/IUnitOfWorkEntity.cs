@@ -1,0 +1,6 @@
+namespace CodeTriggerRestApiWizard.BusinessObjects.Interfaces
+{
+    public interface IUnitOfWorkEntity
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CodeTriggerRestApiWizard.DataObjects.Interfaces
+{
+    public interface IDataCriterion
+    {
+    }
+}

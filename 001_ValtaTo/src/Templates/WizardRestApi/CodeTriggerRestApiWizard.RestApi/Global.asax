@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="CodeTriggerRestApiWizard.RestApi.WebApiApplication" Language="C#" %>

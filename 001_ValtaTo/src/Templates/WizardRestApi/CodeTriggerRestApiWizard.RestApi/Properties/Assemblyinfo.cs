@@ -1,0 +1,5 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("CodeTriggerRestApiWizard.RestApi")]
+[assembly: AssemblyProduct("CodeTriggerRestApiWizard.RestApi")]
+[assembly: AssemblyVersion("1.0.0.0")]

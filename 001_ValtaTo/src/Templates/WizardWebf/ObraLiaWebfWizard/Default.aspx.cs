@@ -1,0 +1,6 @@
+namespace ObraLiaWebfWizard
+{
+    public partial class Default : System.Web.UI.Page
+    {
+    }
+}

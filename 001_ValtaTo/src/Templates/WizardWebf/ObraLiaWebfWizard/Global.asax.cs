@@ -1,0 +1,6 @@
+namespace ObraLiaWebfWizard
+{
+    public class Global : System.Web.HttpApplication
+    {
+    }
+}

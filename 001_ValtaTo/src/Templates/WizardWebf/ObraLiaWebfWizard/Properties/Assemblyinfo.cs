@@ -1,0 +1,5 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("ObraLiaWebfWizard")]
+[assembly: AssemblyProduct("ObraLiaWebfWizard")]
+[assembly: AssemblyVersion("1.0.0.0")]

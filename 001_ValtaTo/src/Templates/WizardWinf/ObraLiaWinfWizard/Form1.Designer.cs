@@ -1,0 +1,10 @@
+namespace ObraLiaWinfWizard
+{
+    public partial class Form1
+    {
+        private void InitializeComponent()
+        {
+            this.Text = "ObraLiaWinfWizard";
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ObraLiaWinfWizard
+{
+    public static class Program
+    {
+        [System.STAThread]
+        static void Main()
+        {
+            System.Windows.Forms.Application.EnableVisualStyles();
+            System.Windows.Forms.Application.Run(new Form1());
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ObraLiaWpfWizard
+{
+    public partial class App : System.Windows.Application
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace ObraLiaWpfWizard
+{
+    public partial class MainWindow : System.Windows.Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

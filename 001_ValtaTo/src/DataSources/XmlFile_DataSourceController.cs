@@ -16,7 +16,6 @@ using Microsoft.Win32;
 
 using ValtaTo.DataSources.Common;
 using ValtaTo.Interfaces;
-using Enums = ValtaTo.Common.Enums;
 using ValtaTo.Common;
 using ValtaTo.DataSources.SchemaProviders;
  
@@ -160,6 +159,10 @@ namespace ValtaTo.DataSources
 		}
 		private void GenerateDomain_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			DomainBuildingInProgress = false;
+			DomainBuildingProgress = 0;
+			if (OnBusinessObjectsRegenerationComplete != null)
+				OnBusinessObjectsRegenerationComplete(this, (DomainBuildingCompleteEventArgs)e.Result);
 		}
 
 		private void GenerateDomain_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -170,6 +173,8 @@ namespace ValtaTo.DataSources
 		}
 		private void GenerateDomain_DoWork(object sender, DoWorkEventArgs e)
 		{
+			// files have no data operations: the build ends with no business objects
+			e.Result = new DomainBuildingCompleteEventArgs() { BuildSuccessful = true };
 		}
 
 		#endregion
@@ -219,8 +224,11 @@ namespace ValtaTo.DataSources
 
             // Any exception from reading the schema propagates to the caller; RefreshDataSource
             // turns it into errMsg.
-            XmlSchemaSet theXmlSchemaSet = XsdSchemaProvider.GetSchemaSet(XsdSchemaFileName);
-            this._schemaObjectCollection = XsdSchemaProvider.GetSchemaObjects(theXmlSchemaSet);
+            if (XsdSchemaFileAvailable)
+            {
+                XmlSchemaSet theXmlSchemaSet = XsdSchemaProvider.GetSchemaSet(XsdSchemaFileName);
+                this._schemaObjectCollection = XsdSchemaProvider.GetSchemaObjects(theXmlSchemaSet);
+            }
 
             if (OnSchemaObjectCollectionChanged != null)
                 OnSchemaObjectCollectionChanged(this, null);

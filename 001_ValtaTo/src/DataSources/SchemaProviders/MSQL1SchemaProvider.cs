@@ -860,7 +860,7 @@ namespace ValtaTo.DataSources.SchemaProviders
         {
             string scriptFile = "";
             string executeResult = "";
-            using (SqlConnection dbConn = new SqlConnection(dbConnectionString))
+            using (Microsoft.Data.SqlClient.SqlConnection dbConn = new Microsoft.Data.SqlClient.SqlConnection(dbConnectionString))
             {
                 Server server = null;
                 try

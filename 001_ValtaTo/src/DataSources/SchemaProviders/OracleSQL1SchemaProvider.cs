@@ -11,7 +11,6 @@ using System.Text;
 using Microsoft.SqlServer.Management.Smo;
 using ValtaTo.Interfaces;
 using ValtaTo.DataSources.Common;
-using ValtaTo.DataSources.DataTypeConverter;
 using System.Globalization;
 
 namespace ValtaTo.DataSources.SchemaProviders

@@ -1,10 +1,8 @@
 using System.Linq;
 using System;
 using System.Windows.Forms;
-using ValtaTo.CodeWriters.CS.MSSQL;
 using System.Data.Common;
 using System.Data.SqlClient;
-using ValtaTo.CodeGenUtils;
 using ValtaTo.Interfaces;
 
 namespace ValtaTo.CodeWriters.CS.OracleSQL1

@@ -127,7 +127,10 @@ namespace Tests
             if (kind == "RestApi" || kind == "Mvc" || kind == "AspCore2")
                 Assert.Equal(identity, File.Exists(Path.Combine(main, "Controllers", "AccountController.cs")));
             if (kind == "Wcf")
+            {
                 Assert.Equal(wcf, File.ReadAllText(Path.Combine(folder, "Shop.Web", "Shop.Web.csproj")).Contains("ServiceReference1"));
+                Assert.DoesNotContain("//", File.ReadAllText(Path.Combine(folder, "Shop.Wpf", "MainWindow.xaml.cs"))); // PostProcess opens the sample
+            }
             Directory.Delete(root, true);
         }
 

@@ -6,7 +6,6 @@ namespace ValtaTo.CodeWriters.CS
     using ValtaTo.Interfaces;
     using ValtaTo.DataSources.Common;
     using ValtaTo.Common;
-    using ValtaTo.UserControls;
 
     public sealed partial class CsWriterSamples : CsWriterBase, IWriterSamples
     {
@@ -290,7 +289,7 @@ function getformvalues()
         {
             LinkedProjectSettingsMvc mvcProject = (LinkedProjectSettingsMvc)projectDef.LinkedProject(LinkedProjectType.Mvc);
             LinkedProjectSettingsWcf wcfProject = (LinkedProjectSettingsWcf)projectDef.LinkedProject(LinkedProjectType.Wcf);
-            string wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
+            bool wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
             int pkCount = 0;
             bool isNotSinglePK = false;
 
@@ -400,7 +399,7 @@ $@"
         {
             LinkedProjectSettingsMvc mvcProject = (LinkedProjectSettingsMvc)projectDef.LinkedProject(LinkedProjectType.Mvc);
             LinkedProjectSettingsWcf wcfProject = (LinkedProjectSettingsWcf)projectDef.LinkedProject(LinkedProjectType.Wcf);
-            string wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
+            bool wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
             streamWriter.WriteLine(
 @"
 /*UnitOfWork Implementation - UnitOfWorkImp.cs*/
@@ -501,7 +500,7 @@ namespace " + mvcProject.ProjectNamespace + @".SampleApiControllers
         {
             LinkedProjectSettingsMvc mvcProject = (LinkedProjectSettingsMvc)projectDef.LinkedProject(LinkedProjectType.Mvc);
             LinkedProjectSettingsWcf wcfProject = (LinkedProjectSettingsWcf)projectDef.LinkedProject(LinkedProjectType.Wcf);
-            string wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
+            bool wcfImplNameSpace = projectDef.GenerateLinkedProject(LinkedProjectType.Wcf);
             streamWriter.WriteLine(
 @"
 /*UnitOfWork Implementation - UnitOfWorkImp.cs*/

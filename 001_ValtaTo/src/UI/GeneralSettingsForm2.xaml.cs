@@ -332,8 +332,7 @@ namespace ValtaTo.UI
         public void Initialize(ISolutionSettings solutionSettings)
         {
             _solutionSettings = solutionSettings;
-            // SolutionLabel binds Content to the whole DataContext, so it shows the settings
-            // object itself.
+            // SolutionLabel binds Content to the SolutionName of this DataContext.
             SolutionLabel.DataContext = _solutionSettings;
 
             this.StandardOptions.Initialize(solutionSettings);

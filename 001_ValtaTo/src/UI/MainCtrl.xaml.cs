@@ -419,9 +419,9 @@ namespace ValtaTo.UI
                     if (mvcIdentity)
                     {
                         System.Tuple<string, string>[] result;
-                        // AspCore2 asks for the "v2" identity schema; the other MVC types pass
+                        // AspCore2 asks for the "AspCore2" identity schema; the other MVC types pass
                         // null.
-                        result = proj.ListDataSources[0].RunAspIdentitySchemaUpdate(isAspCore2 ? "v2" : null);
+                        result = proj.ListDataSources[0].RunAspIdentitySchemaUpdate(isAspCore2 ? "AspCore2" : null);
                         Api api = new Api();
                         api.LoadProject(_solutionSettings.SolutionFileName);
                         // Single needs exactly one project with this name in the saved file. None
@@ -583,7 +583,7 @@ namespace ValtaTo.UI
 
                     WriteProjectConfigAndCommonDataLayerConfig(iWriter.ProjectFileWriter, iWriter.DataLayerConfigWriter, mvcSettings, dsList[0], modifyProjectFiles);
 
-                    WriteSampleProjectSettings(iWriter, dsList, includeFiles, mvcSettings.ProjectFileNameLocal, mvcSettings.ProjectConfigFileNameLocal, "AspCore");
+                    WriteSampleProjectSettings(iWriter, dsList, includeFiles, mvcSettings.ProjectFileNameLocal, mvcSettings.ProjectConfigFileNameLocal, "MVC");
                 }
 
                 if (generateAspCore2)
@@ -597,7 +597,7 @@ namespace ValtaTo.UI
                     
                     WriteProjectConfigAndCommonDataLayerConfig(iWriter2.ProjectFileWriter, iWriter2.DataLayerConfigWriter, mvcSettings, dsList[0], modifyProjectFiles);
                     
-                    WriteSampleProjectSettings(iWriter2, dsList, includeFiles2, mvcSettings.ProjectFileNameLocal, mvcSettings.ProjectConfigFileNameLocal, "MVC");
+                    WriteSampleProjectSettings(iWriter2, dsList, includeFiles2, mvcSettings.ProjectFileNameLocal, mvcSettings.ProjectConfigFileNameLocal, "AspCore");
                 }
 
                 if (generateWcf)
@@ -1178,7 +1178,7 @@ namespace ValtaTo.UI
 
             // The Results tab exists only while it is selected. ShootBtn_Click adds it back, and
             // selecting any other tab removes it.
-            if ((this.mainTabControl.SelectedItem as TabItem).Name != "resultsTab")
+            if ((this.mainTabControl.SelectedItem as TabItem).Name != "resultsTabItem")
             {
                 this.mainTabControl.Items.Remove(resultsTabItem);
             }
@@ -1227,7 +1227,7 @@ namespace ValtaTo.UI
             this._tabItemContentDictionary.Add("dataObjectsTab", this.dataObjectsForm);                
             this._tabItemContentDictionary.Add("businessObjectsTab", this.businessObjectsForm);                    
             this._tabItemContentDictionary.Add("dataOperationsTab", this.dataOperationsForm);
-            this._tabItemContentDictionary.Add("resultsTab", this.resultsForm);
+            this._tabItemContentDictionary.Add("resultsTabItem", this.resultsForm);
         }
 
 

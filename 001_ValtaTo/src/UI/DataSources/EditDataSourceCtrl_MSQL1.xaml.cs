@@ -39,8 +39,19 @@ namespace ValtaTo.UI.DataSources
             _dsConnection.OnClearConnectionState +=_dsConnection_OnClearConnectionState;
 
             this.DataContext = _dsConnection;
+            PasswordInput.Password = _dsConnection.SqlServerPassword ?? "";
             
             return _dsConnection;
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound, so the password is copied by hand; an unchanged value is
+        /// not written, as every write resets the connection status.
+        /// </summary>
+        private void PasswordInput_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if ((_dsConnection.SqlServerPassword ?? "") != PasswordInput.Password)
+                _dsConnection.SqlServerPassword = PasswordInput.Password;
         }
 
         private void _testConnectionBtn_Click(object sender, RoutedEventArgs e)

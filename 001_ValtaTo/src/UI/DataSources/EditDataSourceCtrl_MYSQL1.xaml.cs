@@ -46,6 +46,7 @@ namespace ValtaTo.UI.DataSources
 			// Set last so bindings first read the controller with its licence flag already
 			// applied.
 			this.DataContext = _dsConnection;
+			passwordBox.Password = _dsConnection.MYSQLPassword ?? "";
 			return _dsConnection;
 		}
 
@@ -56,6 +57,16 @@ public IDataSource DataSource
 		#endregion
 
 		#region Private Methods
+		/// <summary>
+		/// A PasswordBox cannot be bound, so the password is copied by hand; an unchanged value is
+		/// not written, as every write resets the connection status.
+		/// </summary>
+		private void passwordBox_PasswordChanged(object sender, RoutedEventArgs e)
+		{
+			if ((_dsConnection.MYSQLPassword ?? "") != passwordBox.Password)
+				_dsConnection.MYSQLPassword = passwordBox.Password;
+		}
+
 		private void _testConnectionBtn_Click(object sender, RoutedEventArgs e)
 		{
 			string sOutMsg = "";

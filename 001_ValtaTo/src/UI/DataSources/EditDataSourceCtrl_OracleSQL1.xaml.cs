@@ -46,6 +46,7 @@ namespace ValtaTo.UI.DataSources
 			// Assigned after ProfessionalFeaturesEnabled so bindings see the licence-dependent
 			// value on first read.
 			this.DataContext = _dsConnection;
+			passwordBox.Password = _dsConnection.OraclePassword ?? "";
 			return _dsConnection;
 		}
 
@@ -62,6 +63,16 @@ namespace ValtaTo.UI.DataSources
 		#endregion
 
 #region Private Methods
+		/// <summary>
+		/// A PasswordBox cannot be bound, so the password is copied by hand; an unchanged value is
+		/// not written, as every write resets the connection status.
+		/// </summary>
+		private void passwordBox_PasswordChanged(object sender, RoutedEventArgs e)
+		{
+			if ((_dsConnection.OraclePassword ?? "") != passwordBox.Password)
+				_dsConnection.OraclePassword = passwordBox.Password;
+		}
+
 		private void _testConnectionBtn_Click(object sender, RoutedEventArgs e)
 		{
 			// Starts empty because a ref argument must be assigned before the call.

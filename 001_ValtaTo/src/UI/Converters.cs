@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Controls;
 using ValtaTo.Interfaces;
-using ValtaTo.Utilities;
 using System;
 
 namespace ValtaTo.UI

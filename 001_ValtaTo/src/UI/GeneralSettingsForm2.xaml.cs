@@ -2,7 +2,6 @@ using ValtaTo.Common;
 using ValtaTo.Interfaces;
 using ValtaTo.UI.CommonControls;
 using ValtaTo.UI.Preferences;
-using HelpersLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;

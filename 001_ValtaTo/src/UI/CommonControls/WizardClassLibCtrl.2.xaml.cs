@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ValtaTo.Interfaces;
 using ValtaTo.Common;
-using ValtaTo.UI.Wizards;
 
 namespace ValtaTo.UI.CommonControls
 {

@@ -1,5 +1,4 @@
 using ValtaTo.Common;
-using ValtaTo.Extensions;
 using System;
 using System.Collections.Generic;
 using System.IO;

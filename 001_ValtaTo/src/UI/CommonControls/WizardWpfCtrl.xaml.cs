@@ -1,5 +1,4 @@
 using ValtaTo.Common;
-using ValtaTo.Extensions;
 using ValtaTo.Interfaces;
 using System;
 using System.Collections.Generic;

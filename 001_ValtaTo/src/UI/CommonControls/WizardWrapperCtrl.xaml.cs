@@ -7,8 +7,6 @@ using System.ComponentModel;
 using System.IO;
 using ValtaTo.Common;
 using ValtaTo.Interfaces;
-using ValtaTo.Helpers;
-using ValtaTo.CodeTriggerLicense;
 
 namespace ValtaTo.UI.CommonControls
 {

@@ -7,7 +7,6 @@ using Microsoft.SqlServer.Management.Smo;
 using Microsoft.SqlServer.Management.Common;
 using System.Data.SqlClient;
 using MySql.Data.MySqlClient;
-using Oracle.DataAccess.Client;
 using ValtaTo;
 using System.Windows;
 using System.Windows.Media;

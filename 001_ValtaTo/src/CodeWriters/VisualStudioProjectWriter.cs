@@ -22,7 +22,7 @@ namespace ValtaTo.CodeWriters
             get { return Version == "AspCore2" || Version == "NetCore2"; }
         }
 
-        public void IncludeCompileFiles(string projectFile, string[] includeFiles, string[] subTypes)
+        public void IncludeCompileFiles(string projectFile, string[] includeFiles, string[] subTypes = null)
         {
             Edit(projectFile, p =>
             {
@@ -65,7 +65,7 @@ namespace ValtaTo.CodeWriters
             });
         }
 
-        public void IncludeReferenceAssemblies(string projectFile, string[] referenceAssemblies)
+        public void IncludeReferenceAssemblies(string projectFile, params string[] referenceAssemblies)
         {
             IncludeReferenceAssemblies(projectFile, referenceAssemblies, null);
         }
@@ -82,7 +82,7 @@ namespace ValtaTo.CodeWriters
             });
         }
 
-        public void IncludeReferenceProjects(string projectFile, string[] referenceProjectFileNames)
+        public void IncludeReferenceProjects(string projectFile, params string[] referenceProjectFileNames)
         {
             Edit(projectFile, p =>
             {

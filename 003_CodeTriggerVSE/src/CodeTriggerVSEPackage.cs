@@ -15,7 +15,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using System.Linq;
-using CodeTriggerVSE2;
+using Thread = System.Threading.Thread;
 
 namespace CodeTriggerVSE
 {
@@ -137,38 +137,38 @@ namespace CodeTriggerVSE
             var ctf = (CodeTriggerToolWindow)window;
             var ctrl = ((ToolWindowControl)ctf.Content).mainCtrl;
 
-            ctrl.SetEnvironmentState = SetEnvironmentState;
-            ctrl.GetEnvironmentState = GetEnvironmentState;
-            ctrl.GetEnvironmentString = GetEnvironmentString;
-            ctrl.appPath = new Uri(Resources.ResourceFiles.application, UriKind.RelativeOrAbsolute);
+            ctrl.SetEnvironmentStateFunc = SetEnvironmentState;
+            ctrl.GetEnvironmentStateFunc = GetEnvironmentState;
+            ctrl.GetEnvironmentStringFunc = GetEnvironmentString;
+            ctrl.SetTheme(new Uri(Resources.ResourceFiles.application, UriKind.RelativeOrAbsolute));
         }
 
         protected string GetEnvironmentString()
         {
             var uiService = GetService(typeof(SDTE)) as DTE2;
 
-            // Produces "vs-version:" followed by the DTE Version string.
-            return string.Concat("vs-version:", uiService.Version);
+            // Produces "VISUAL STUDIO - VERSION:" followed by the DTE Version string.
+            return string.Concat("VISUAL STUDIO - VERSION:", uiService.Version);
         }
         /// <summary>
         /// Queries are compared exactly and case-sensitively, and an unknown query returns "".
-        /// "get-saveproject" returns "not-saveable" whenever a solution is open.
-        /// "get-build-current-status" returns the solution path, or "" when no solution is open.
+        /// "IS SOLUTION OPEN" returns "SOLUTION OPEN" whenever a solution is open.
+        /// "SOLUTION FILE NAME" returns the solution path, or "" when no solution is open.
         /// </summary>
         protected string GetEnvironmentState(string stateQuery)
         {
             var state = "";
             var uiService = GetService(typeof(SDTE)) as DTE2;
 
-            if (String.Equals(stateQuery, "get-saveproject"))
+            if (String.Equals(stateQuery, "IS SOLUTION OPEN"))
             {
                 if (uiService.Solution.IsOpen)
-                    state = "not-saveable";
+                    state = "SOLUTION OPEN";
                 else
                     state = "saveable";
             }
 
-            if (String.Equals(stateQuery, "get-build-current-status"))
+            if (String.Equals(stateQuery, "SOLUTION FILE NAME"))
             {
                 if (uiService.Solution.IsOpen)
                     state = uiService.Solution.FullName;
@@ -179,8 +179,8 @@ namespace CodeTriggerVSE
         /// <summary>
         /// Items are handled in array order, and each item is tested against every token. Most
         /// tests use Contains and none are exclusive, so one item can run several blocks in the
-        /// order written. For example, "connections-build-sln" and "project-build-sln" also match
-        /// "build-sln". A null array does nothing and still returns true.
+        /// order written. For example, "rebuild-sn-prj|..." also matches "build-sn-prj". A null
+        /// array does nothing and still returns true.
         /// </summary>
         protected bool SetEnvironmentState(object[] param)
         {
@@ -191,26 +191,26 @@ namespace CodeTriggerVSE
                 {
                     try
                     {
-                        if (String.Equals(item.ToString(), "saveall-sn-prj"))
+                        if (String.Equals(item.ToString(), "CLOSE SOLUTION"))
                         {
                             if (uiService.Solution.IsOpen)
                                 uiService.Solution.Close(true);
                         }
-                        if (item.ToString().Contains("open-sn-prj"))
+                        if (item.ToString().Contains("OPEN SOLUTION"))
                         {
-                            // Expects "open-sn-prj|path"; an item without '|' throws
+                            // Expects "OPEN SOLUTION|path"; an item without '|' throws
                             // IndexOutOfRangeException, which is wrapped below.
                             var optype = item.ToString().Split('|')[1];
                             uiService.Solution.Open(optype);
                         }
-                        if (item.ToString().Contains("save-sn-prj"))
+                        if (item.ToString().Contains("ADD PROJECT"))
                         {
                             var optype = item.ToString().Split('|')[1];
                             // The second argument is false, so the project is added to the open
                             // solution rather than replacing it.
                             uiService.Solution.AddFromFile(optype, false);
                         }
-                        if (item.ToString().Contains("build-sln"))
+                        if (item.ToString().Contains("BUILD SOLUTION"))
                         {
                             if (uiService.Solution.IsOpen)
                                 uiService.Solution.SolutionBuild.Build(false);
@@ -242,34 +242,44 @@ namespace CodeTriggerVSE
                             }
                         }
 
-                        if (item.ToString().Contains("connections-codegen-sln") && uiService.Solution.IsOpen)
+                        if (item.ToString().Contains("UPDATE ALL SERVICE REFERENCES") && uiService.Solution.IsOpen)
                         {
                             this.ExecuteCommandOnAllServiceReferencesInSolution("VSProjects.RunCustomTool");
                         }
 
-                        if (item.ToString().Contains("connections-backup-sln") && uiService.Solution.IsOpen)
+                        if (item.ToString().Contains("BACKUP SERVICE REF CONFIGS") && uiService.Solution.IsOpen)
                         {
                             this.BackupServiceRefConfigs();
                         }
 
-                        if (item.ToString().Contains("connections-restore-sln") && uiService.Solution.IsOpen)
+                        if (item.ToString().Contains("RESTORE SERVICE REF CONFIGS") && uiService.Solution.IsOpen)
                         {
                             this.RestoreServiceRefConfigs();
                         }
 
-                        if (item.ToString().Contains("connections-build-sln") && uiService.Solution.IsOpen)
+                        if (item.ToString().Contains("BUILD SERVICE CONSUMERS") && uiService.Solution.IsOpen)
                         {
                             this.BuildProjects(true, false);
                         }
 
-                        if (item.ToString().Contains("project-build-sln") && uiService.Solution.IsOpen)
+                        if (item.ToString().Contains("BUILD SERVICE PROVIDERS") && uiService.Solution.IsOpen)
                         {
                             this.BuildProjects(false, true);
                         }
 
-                        if (item.ToString().Contains("project-saveall-sln") && uiService.Solution.IsOpen)
+                        if (item.ToString().Contains("SAVE ALL PROJECTS") && uiService.Solution.IsOpen)
                         {
                             this.SaveAllProjects();
+                        }
+
+                        if (item.ToString().Contains("UNLOAD ALL PROJECTS") && uiService.Solution.IsOpen)
+                        {
+                            this.LoadProjects(false, item.ToString().Split('|').Skip(1).ToList<string>());
+                        }
+
+                        if (item.ToString().Contains("RELOAD ALL PROJECTS") && uiService.Solution.IsOpen)
+                        {
+                            this.LoadProjects(true, item.ToString().Split('|').Skip(1).ToList<string>());
                         }
                     }
                     catch (Exception ex)
@@ -305,6 +315,37 @@ namespace CodeTriggerVSE
             }
             // Saving the solution under its own FullName writes the solution file in place.
             uiService.Solution.SaveAs(uiService.Solution.FullName);
+        }
+
+        /// <summary>
+        /// Unloads (load false) or reloads the top-level projects whose file name, ignoring case, is in
+        /// the list, as in "UNLOAD ALL PROJECTS|C:\s\Dal.csproj|C:\s\Bo.csproj". Unloaded projects stay
+        /// in Solution.Projects with their UniqueName, so the same list reloads them.
+        /// </summary>
+        protected void LoadProjects(bool load, IList<string> projectFileNames)
+        {
+            DTE2 uiService = GetService(typeof(SDTE)) as DTE2;
+            IVsSolution solution = (IVsSolution)GetService(typeof(SVsSolution));
+            var names = projectFileNames.Select(f => Path.GetFileName(f).ToLower()).ToList();
+
+            // Copied first, because unloading or reloading replaces the entry in Solution.Projects.
+            foreach (Project project in uiService.Solution.Projects.Cast<Project>().ToList())
+            {
+                string uniqueName;
+                try { uniqueName = project.UniqueName; }
+                catch (Exception) { continue; }
+                if (names.Contains(Path.GetFileName(uniqueName).ToLower()) == false)
+                    continue;
+                IVsHierarchy hierarchy;
+                Guid projectGuid;
+                ErrorHandler.ThrowOnFailure(solution.GetProjectOfUniqueName(uniqueName, out hierarchy));
+                ErrorHandler.ThrowOnFailure(solution.GetGuidOfProject(hierarchy, out projectGuid));
+                // A project already in the asked state gives a failure code, which is ignored.
+                if (load)
+                    ((IVsSolution4)solution).ReloadProject(ref projectGuid);
+                else
+                    ((IVsSolution4)solution).UnloadProject(ref projectGuid, (uint)_VSProjectUnloadStatus.UNLOADSTATUS_UnloadedByUser);
+            }
         }
 
         protected void BackupServiceRefConfigs()

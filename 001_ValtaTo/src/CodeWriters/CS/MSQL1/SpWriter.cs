@@ -176,7 +176,7 @@ namespace ValtaTo.CodeWriters.CS.MSQL1
             {
                 this._writeSpSelectAllByCriteriaCountBlock(msql1DataSource, op, dbEntityName, streamW);
             }
-            else if (op.OperationTypeCode == Enums.OperationTypeCode.SelectOneByUniqueConstraint
+            else if (op.OperationTypeCode == Enums.OperationTypeCode.SelectOneByPrimaryKey
                 || op.OperationTypeCode == Enums.OperationTypeCode.Unknown)
             {
                 this._writeSpSelectAllBlock(msql1DataSource, op, dbEntityName, streamW);

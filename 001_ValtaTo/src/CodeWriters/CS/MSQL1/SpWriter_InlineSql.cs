@@ -80,7 +80,7 @@ namespace ValtaTo.CodeWriters.CS.MSQL1
             else if (op.OperationTypeCode == Enums.OperationTypeCode.SelectAll ||
                     op.OperationTypeCode == Enums.OperationTypeCode.SelectAllByForeignKey ||
                     op.OperationTypeCode == Enums.OperationTypeCode.SelectOneByUniqueConstraint ||
-                    op.OperationTypeCode == Enums.OperationTypeCode.SelectOneByForeignKey
+                    op.OperationTypeCode == Enums.OperationTypeCode.SelectOneByPrimaryKey
                 )
             {
 

@@ -10,9 +10,7 @@ namespace Oracle.DataAccess.Client
 {
     public sealed class OracleConnection : IDisposable
     {
-        public OracleConnection(string connectionString) { ConnectionString = connectionString; }
-        public string ConnectionString { get; set; }
-        public ConnectionState State { get { return ConnectionState.Closed; } }
+        public OracleConnection(string connectionString) { }
 
         public void Open()
         {
@@ -35,18 +33,16 @@ namespace Oracle.DataAccess.Client
 
     public sealed class OracleParameter
     {
-        public OracleParameter(string parameterName, object obj) { ParameterName = parameterName; Value = obj; }
-        public string ParameterName { get; set; }
-        public object Value { get; set; }
+        public OracleParameter(string parameterName, object obj) { }
     }
 
     public sealed class OracleParameterCollection : List<OracleParameter> { }
 
     public sealed class OracleCommand : IDisposable
     {
-        public OracleCommand(string cmdText, OracleConnection conn) { CommandText = cmdText; Connection = conn; Parameters = new OracleParameterCollection(); }
-        public string CommandText { get; set; }
-        public OracleConnection Connection { get; set; }
+        internal readonly OracleConnection Connection;
+
+        public OracleCommand(string cmdText, OracleConnection conn) { Connection = conn; Parameters = new OracleParameterCollection(); }
         public bool BindByName { get; set; }
         public OracleParameterCollection Parameters { get; private set; }
 
@@ -66,11 +62,12 @@ namespace Oracle.DataAccess.Client
 
     public sealed class OracleDataAdapter : IDisposable
     {
-        public OracleDataAdapter(OracleCommand selectCommand) { SelectCommand = selectCommand; }
-        public OracleCommand SelectCommand { get; set; }
+        private readonly OracleCommand _selectCommand;
 
-        // Fill opens the command's closed connection itself.
-        public int Fill(DataTable dataTable) { SelectCommand.Connection.Open(); throw OracleConnection.NotOpen(); }
+        public OracleDataAdapter(OracleCommand selectCommand) { _selectCommand = selectCommand; }
+
+        // Fill opens the command's closed connection itself, as the callers expect.
+        public int Fill(DataTable dataTable) { _selectCommand.Connection.Open(); throw OracleConnection.NotOpen(); }
         public void Dispose() { }
     }
 }

@@ -175,7 +175,7 @@ namespace Tests
 
         // Needs a fresh trial, as the licensing tests: HOME and MONO_REGISTRY_PATH at empty temp folders.
         [Fact]
-        public void ProjectsLoadedFromSettingsFile()
+        public void SettingsFileServersEndInErrorsOnRefreshAndXmlFileGenerates()
         {
             string root = NewRoot(), cdp = Path.Combine(root, "shop.cdp");
             File.WriteAllText(cdp, File.ReadAllText(Data("shop.cdp")).Replace("DATA/", Path.GetDirectoryName(Data("x")) + "/"));

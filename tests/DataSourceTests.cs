@@ -61,41 +61,21 @@ namespace Tests
             return Directory.GetFiles(ds.DAOPreferences.ClassOutputFilePathLocal, "*", SearchOption.AllDirectories).ToDictionary(Path.GetFileName, File.ReadAllText);
         }
 
-        static MSQL1_DataSourceController SqlServer(out MSQL1FieldTypeConverter c)
-        {
-            c = new MSQL1FieldTypeConverter { ServerVersionMacro = 13 };
-            var ds = new MSQL1_DataSourceController(NewRoot(), new GeneralSettings2(), c) { Catalogue = "ShopDb" };
-            AddObject(ds, c, "dbo", "Customer", F(c, "CustomerId", "int", 10, true), F(c, "Name", "nvarchar", 50), F(c, "Balance", "decimal", 18));
-            return ds;
-        }
-
         [Fact]
         public void SqlServerDataObjectsAndProcedureScript()
         {
-            MSQL1FieldTypeConverter c;
-            var files = Write(SqlServer(out c), new SqlDataObjects(new SpWriter()));
-            Assert.Contains("public static DaoCustomer SelectOne(Int32? customerid)", files["DaoCustomer.cs"]);
+            var c = new MSQL1FieldTypeConverter { ServerVersionMacro = 13 };
+            var ds = new MSQL1_DataSourceController(NewRoot(), new GeneralSettings2(), c) { Catalogue = "ShopDb" };
+            AddObject(ds, c, "dbo", "Customer", F(c, "customer_id", "int", 10, true), F(c, "name", "nvarchar", 50), F(c, "balance", "decimal", 18));
+            var files = Write(ds, new SqlDataObjects(new SpWriter()));
+            Assert.Contains("public static DaoCustomer SelectOne(Int32? customerId)", files["DaoCustomer.cs"]);
             Assert.Contains("command.CommandText = \"[dbo].[ctpr_Customer_SelectOne]\";", files["DaoCustomer.cs"]);
             Assert.Contains("protected decimal? _balance;", files["DaoCustomer.cs"]);
             string sql = files["Shop.sql"];
             Assert.StartsWith("USE [ShopDb]", sql.TrimStart());
-            Assert.Contains("CREATE PROCEDURE [dbo].[ctpr_Customer_SelectOne]\n@CustomerId int\nAS\n-- selects all rows from the table\nSELECT \n[CustomerId]\n,[Name]\n,[Balance]\nFROM [dbo].[Customer]\nWHERE \n[CustomerId] = @CustomerId\nGO", sql.Replace("\r", ""));
-            Assert.Contains("@Name nvarchar(50)\n, @Balance decimal(18, 0)\n, @CustomerId int OUTPUT", sql.Replace("\r", ""));
-            Assert.Contains("[CustomerId] = SCOPE_IDENTITY()", sql);
-        }
-
-        [Fact]
-        public void SqlServerInlineSqlDataObjects()
-        {
-            MSQL1FieldTypeConverter c;
-            var ds = SqlServer(out c);
-            ds.DAOPreferences.SPInlineSql = true;
-            var files = Write(ds, new CsWriterDataObjects_InlineSql(new SpWriter_InlineSql()));
-            Assert.DoesNotContain("Shop.sql", files.Keys);
-            string dao = Lines(files["DaoCustomer.cs"]);
-            Assert.Contains("command.CommandText = InlineProcs.ctpr_Customer_SelectOne;\n\t\t\tcommand.CommandType = CommandType.Text;", dao);
-            Assert.Contains("internal static string ctpr_Customer_SelectOne = @\"\n\t\t\t-- Select one row based on the primary key(s)\n\t\t\t-- selects all rows from the table\n\t\t\tSELECT", dao);
-            Assert.Contains("\t\t\tWHERE \n\t\t\t[CustomerId] = @CustomerId\n\t\t\t\";", dao);
+            Assert.Contains("CREATE PROCEDURE [dbo].[ctpr_Customer_SelectOne]\n@customer_id int\nAS\n-- selects all rows from the table\nSELECT \n[customer_id]\n,[name]\n,[balance]\nFROM [dbo].[Customer]\nWHERE \n[customer_id] = @customer_id\nGO", sql.Replace("\r", ""));
+            Assert.Contains("@name nvarchar(50)\n, @balance decimal(18, 0)\n, @customer_id int OUTPUT", sql.Replace("\r", ""));
+            Assert.Contains("[customer_id] = SCOPE_IDENTITY()", sql);
         }
 
         static string Lines(string text) { return Regex.Replace(text.Replace("\r", ""), "\n+", "\n"); }

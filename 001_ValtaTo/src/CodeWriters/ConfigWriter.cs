@@ -168,8 +168,8 @@ namespace ValtaTo.CodeWriters
         }
 
         /// <summary>
-        /// This overload always overwrites any existing Web.config in the WCF project folder with
-        /// an empty configuration root before filling it, so earlier content there is lost.
+        /// This overload creates Web.config in the WCF project folder with an empty configuration
+        /// root when it is missing, then fills it; an existing file keeps its content.
         /// </summary>
         public void WriteWcfServiceConfig(IGeneralSettings generalSettings, List<IDataSource> dataSources, ReportResultLineDelegate reportResultLineDelegate, ref List<ThingsToDoMessage> arrThingsToDo)
         {
@@ -178,7 +178,8 @@ namespace ValtaTo.CodeWriters
             // Create the filename for the Config file.
             string configFileName = CreateConfigFilename(generalSettings);
 
-            // Create a new, empty, Config file.
+            // Create a new, empty, Config file when there is none.
+            if (!File.Exists(configFileName))
             using (XmlTextWriter trackingWriter = new XmlTextWriter(configFileName, Encoding.UTF8))
             {
                 trackingWriter.Formatting = System.Xml.Formatting.Indented;

@@ -160,9 +160,9 @@ namespace ValtaTo.DataSources
                 drFK["ForeignKeyTableSchema"] = (string)row["ForeignKeyTableSchema"];
                 drFK["ForeignKeyTable"] = (string)row["ForeignKeyTable"];
                 drFK["ForeignKeyColumn"] = (string)row["ForeignKeyColumn"];
-                // The provider's flag must be a boxed long, or the cast throws.
+                // The provider's flag comes boxed as Int32 or Int64, depending on the server.
                 // UniqueInForeignKeyTable is true only for the value 1.
-                drFK["UniqueInForeignKeyTable"] = ((long)row["UniqueInForeignKeyTable"] == 1) ? true : false;
+                drFK["UniqueInForeignKeyTable"] = (Convert.ToInt64(row["UniqueInForeignKeyTable"]) == 1) ? true : false;
                 _dtForeignKeyFields.Rows.Add(drFK);
             }
         }
@@ -498,6 +498,7 @@ namespace ValtaTo.DataSources
 
                 CreateForeignKeyReferences(workObjects._businessObjectCollection);
 
+                buildArgs.BuildSuccessful = true;
                 ArrayList classNames = new ArrayList();
                 foreach (BusinessObject bizObj in workObjects._businessObjectCollection)
                 {
@@ -508,12 +509,11 @@ namespace ValtaTo.DataSources
                                             "in one or more classes called " + bizObj.ClassName + ". Please change your settings.";
                         buildArgs.Errors.Add(error);
                         buildArgs.BuildSuccessful = false;
+                        break;
                     }
 
                     classNames.Add(bizObj.ClassName);
                 }
-
-                buildArgs.BuildSuccessful = true;
             }catch(Exception exc)
             {
                 buildArgs.BuildSuccessful = false;

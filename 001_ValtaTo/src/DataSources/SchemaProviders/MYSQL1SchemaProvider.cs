@@ -166,15 +166,15 @@ namespace ValtaTo.DataSources.SchemaProviders
                     fieldInfo.Scale = GetInt32Property(dRow, "NUMERIC_SCALE");
                     fieldInfo.IsNullable = ((string)dRow["IS_NULLABLE"]) == "YES";
 
-                    // The flag columns are integer literals or CASE results, and the reader
-                    // returns them boxed as Int64. They must be unboxed as Int64, not int.
-                    fieldInfo.IsComputed = (Int64)dRow["IsComputed"] == 1;
-                    fieldInfo.IsPrimaryKey = (Int64)dRow["IsPrimaryKey"] == 1;
-                    fieldInfo.IsForeignKey = (Int64)dRow["IsForeignKey"] == 1;
-                    fieldInfo.IsIdentity = (Int64)dRow["IsIdentity"] == 1;
-                    fieldInfo.IsRowGuid = (Int64)dRow["IsRowGuid"] == 1;
+                    // The flag columns are integer literals or CASE results, boxed as Int32 or
+                    // Int64 depending on the server, so they are converted rather than unboxed.
+                    fieldInfo.IsComputed = Convert.ToInt64(dRow["IsComputed"]) == 1;
+                    fieldInfo.IsPrimaryKey = Convert.ToInt64(dRow["IsPrimaryKey"]) == 1;
+                    fieldInfo.IsForeignKey = Convert.ToInt64(dRow["IsForeignKey"]) == 1;
+                    fieldInfo.IsIdentity = Convert.ToInt64(dRow["IsIdentity"]) == 1;
+                    fieldInfo.IsRowGuid = Convert.ToInt64(dRow["IsRowGuid"]) == 1;
 
-                    fieldInfo.HasUniqueConstraint = (Int64)dRow["HasUniqueConstraint"] == 1;
+                    fieldInfo.HasUniqueConstraint = Convert.ToInt64(dRow["HasUniqueConstraint"]) == 1;
                     li.Add(fieldInfo);
                 }
             }
@@ -277,17 +277,17 @@ namespace ValtaTo.DataSources.SchemaProviders
                                     FROM k3 WHERE
                                     k3.table_name = cs.TABLE_NAME
                                     AND k3.constraint_type = 'PRIMARY KEY'
-                                    AND k3.COLUMN_NAME = CS.COLUMN_NAME) THEN 1 ELSE 0 END AS IsPrimaryKey,
+                                    AND k3.COLUMN_NAME = cs.COLUMN_NAME) THEN 1 ELSE 0 END AS IsPrimaryKey,
                                     CASE WHEN EXISTS(SELECT *
                                     FROM k4 WHERE 
 					                k4.table_name = cs.TABLE_NAME
                                     AND k4.constraint_type = 'FOREIGN KEY'
-                                    AND k4.COLUMN_NAME = CS.COLUMN_NAME) THEN 1 ELSE 0 END AS IsForeignKey,
+                                    AND k4.COLUMN_NAME = cs.COLUMN_NAME) THEN 1 ELSE 0 END AS IsForeignKey,
                                     CASE WHEN EXISTS(SELECT *
                                     FROM k5 WHERE
 					                k5.table_name = cs.TABLE_NAME
                                     AND k5.constraint_type = 'UNIQUE'
-                                    AND k5.COLUMN_NAME = CS.COLUMN_NAME
+                                    AND k5.COLUMN_NAME = cs.COLUMN_NAME
                                     ) THEN 1 ELSE 0 END AS HasUniqueConstraint
                                     FROM INFORMATION_SCHEMA.COLUMNS cs
                                     WHERE cs.TABLE_SCHEMA = '{0}'
@@ -544,6 +544,8 @@ ON UPDATE NO ACTION;
 ');
 PREPARE stmt FROM @sql1;
 EXECUTE stmt;
+PREPARE stmt FROM @sql2;
+EXECUTE stmt;
 
                 ";
 
@@ -696,6 +698,8 @@ ON DELETE NO ACTION
 ON UPDATE NO ACTION;
 ');
 PREPARE stmt FROM @sql1;
+EXECUTE stmt;
+PREPARE stmt FROM @sql2;
 EXECUTE stmt;
 
                 ";

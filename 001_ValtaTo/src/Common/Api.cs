@@ -12,8 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms.Integration;
-using ValtaTo.CodeWriters.PerInstall;
-using TestApplication;
 
 namespace ValtaTo.Common
 {
@@ -109,7 +107,7 @@ namespace ValtaTo.Common
                 }
 
                 // copy the excape filenames to the code writer
-                StreamEscapedWriter.EscapedFilenames = new List<string>(m_Settings.SelectedProject.GeneralSettings.EscapedFilenames);
+                StreamEscapedWriter.EscapedFilenames = FilePathUtilities.GetFromRootRelativePath(m_Settings.SelectedProject.GeneralSettings.EscapedFilenames, m_Settings.SolutionLocation).ToList();
 
             }
             catch (Exception ex)

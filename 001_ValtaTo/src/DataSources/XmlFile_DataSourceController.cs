@@ -16,7 +16,6 @@ using Microsoft.Win32;
 
 using ValtaTo.DataSources.Common;
 using ValtaTo.Interfaces;
-using Enums = ValtaTo.Common.Enums;
 using ValtaTo.Common;
 using ValtaTo.DataSources.SchemaProviders;
  
@@ -74,6 +73,11 @@ namespace ValtaTo.DataSources
 		#endregion
 
 		#region CTOR
+
+		public XmlFile_DataSourceController(string rootFolder)
+			: this(rootFolder, new GeneralSettings2(), null)
+		{
+		}
 
 		public XmlFile_DataSourceController( string rootFolder, IGeneralSettings generalSettings, 
 											 IFieldTypeConverter fieldTypeConverter)

@@ -20,11 +20,14 @@ namespace ValtaTo
         }
 
         /// <summary>
-        /// Words written all in upper case are left as they are.
+        /// Words written all in upper case are left as they are, and capitals inside a word are kept
+        /// ("EmployeeID" stays "EmployeeID", as CsWriterBase.CsVariableName's comment expects).
         /// </summary>
         public static string ToTitleCase(this string s)
         {
-            return CultureInfo.InvariantCulture.TextInfo.ToTitleCase(s);
+            char[] t = CultureInfo.InvariantCulture.TextInfo.ToTitleCase(s).ToCharArray();
+            for (int i = 0; i < t.Length; i++) if (char.IsUpper(s[i])) t[i] = s[i];
+            return new string(t);
         }
 
         public static bool StartsWithNumber(this string s)

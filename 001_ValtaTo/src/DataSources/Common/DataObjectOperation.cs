@@ -53,9 +53,10 @@ namespace ValtaTo.DataSources.Common
         public string Description { get; set; }
         public string ExtendedDescription { get { return Description + " (" + ProcedureName + ")"; } }
 
+        /// <summary>A locked operation (its business object is selected) reads as selected, like its data object.</summary>
         public bool Selected
         {
-            get { return _selected; }
+            get { return _selected || _isLocked; }
             set { if (_selected != value) { _selected = value; RaisePropertyChanged("Selected"); } }
         }
 

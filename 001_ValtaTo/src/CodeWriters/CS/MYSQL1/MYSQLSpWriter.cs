@@ -226,6 +226,12 @@ namespace ValtaTo.CodeWriters.CS.MYSQL1
             {
                 op.InputFields.Remove(fieldOrder);
             }
+
+            if (bIsCriteriaWithCheck)
+            {
+                op.InputFields.Remove(fieldSkip);
+                op.InputFields.Remove(fieldTake);
+            }
         }
 
         protected void _writeSpConcurrencyBlock(IDataSource iDataSource, IDataObjectOperation op, string dbEntityName, StreamEscapedWriter streamW)

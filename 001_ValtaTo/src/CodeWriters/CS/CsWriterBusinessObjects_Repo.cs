@@ -1616,7 +1616,7 @@ namespace ValtaTo.CodeWriters.CS
 			foreach (IDataObjectOperation iDataOp in iDataObject.Operations)
 			{
 				////exclude all the generated standard CRUD operations (and a few other special cases)
-				if (iDataOp.OperationTypeCode != Enums.OperationTypeCode.SelectAllOneByPrimaryKey
+				if (iDataOp.OperationTypeCode != Enums.OperationTypeCode.SelectOneByPrimaryKey
 					&& iDataOp.OperationTypeCode != Enums.OperationTypeCode.SelectOneByUniqueConstraint
 					&& iDataOp.OperationTypeCode != Enums.OperationTypeCode.SelectAllByForeignKey
 					&& iDataOp.OperationTypeCode != Enums.OperationTypeCode.DeleteAllByForeignKey)
@@ -1720,7 +1720,7 @@ namespace ValtaTo.CodeWriters.CS
 			foreach (IDataObjectOperation iDataOp in iDataObject.Operations)
 			{
 				////exclude all the generated standard CRUD operations (and a few other special cases)
-				if (iDataOp.OperationTypeCode != Enums.OperationTypeCode.SelectAllOneByPrimaryKey
+				if (iDataOp.OperationTypeCode != Enums.OperationTypeCode.SelectOneByPrimaryKey
 					&& iDataOp.OperationTypeCode != Enums.OperationTypeCode.SelectOneByUniqueConstraint
 					&& iDataOp.OperationTypeCode != Enums.OperationTypeCode.SelectAllByForeignKey
 					&& iDataOp.OperationTypeCode != Enums.OperationTypeCode.DeleteAllByForeignKey)

@@ -23,7 +23,7 @@ namespace Tests
     public class MySqlApiTests
     {
         const string ShopConnection = "Server=127.0.0.1;Port=3306;Uid=shop;Pwd=shop;Database=shop";
-        static readonly string Bin = Path.GetDirectoryName(typeof(MySqlApiTests).Assembly.Location);
+        static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
         static readonly XNamespace Ms = "http://schemas.microsoft.com/developer/msbuild/2003";
 
         static string Temp()
@@ -121,7 +121,7 @@ namespace Tests
             Assert.Contains(bo.Descendants(Ms + "ProjectReference"), r => r.Attribute("Include").Value.Contains("Sp.Data.csproj"));
             Compile(Path.Combine(shop, "Sp.Business", "Sp.Business.csproj"));
             // with collections: a customer holds its orders
-            Assert.Contains("BOOrdersCollection", File.ReadAllText(Directory.GetFiles(shop, "BOCustomer.cs", SearchOption.AllDirectories)[0]));
+            Assert.Contains("List<BOOrders> _boOrdersCollection;", File.ReadAllText(Path.Combine(shop, "Sp.Business", "Implementation", "BOCustomer.cs")));
         }
 
         [Fact]
@@ -132,7 +132,7 @@ namespace Tests
 
             Assert.Empty(Files(shop, "*.sql"));
             Assert.Contains("RepositoryFactory.cs", Files(shop, "*.cs"));
-            Assert.Contains("InlineProcs", File.ReadAllText(Directory.GetFiles(shop, "DAOOrders.cs", SearchOption.AllDirectories)[0]));
+            Assert.Contains("InlineProcs", File.ReadAllText(Path.Combine(shop, "Inline", "Implementation", "DAOOrders.cs")));
             Compile(Path.Combine(shop, "Inline", "Inline.csproj"));
         }
 
@@ -151,15 +151,19 @@ namespace Tests
         }
 
         [Fact]
-        public void ChosenEntities_PullInRelatedTables_AndCollectionsOnlyWhenAsked()
+        public void ChosenEntities_AreWrittenAlone_WithCollectionsOnlyWhenAsked()
         {
-            string shop = CopyShop();
-            // no schema given: matches in any schema, ignoring case
-            RunExample(Path.Combine(shop, "Shop.cdp"), "ShopSp", "--no-collections", "ORDERS");
+            string shop = CopyShop(), cdp = Path.Combine(shop, "Shop.cdp");
+            string business = Path.Combine(shop, "Sp.Business", "Implementation");
+            // no schema: the entity matches in any schema, ignoring case; related tables join the domain only
+            Assert.Contains("1 business domain objects selected", RunExample(cdp, "ShopSp", "--no-collections", "ORDERS"));
+            Assert.Equal(new[] { "BOOrders.cs" }, Files(business, "BO*.cs"));
+            Assert.DoesNotContain("_boOrderLineCollection", File.ReadAllText(Path.Combine(business, "BOOrders.cs")));
 
-            string[] files = Files(Path.Combine(shop, "Sp.Business"), "BO*.cs");
-            Assert.Equal(new[] { "BOCustomer.cs", "BOOrderLine.cs", "BOOrders.cs" }, files.Where(f => !f.Contains("_")).OrderBy(f => f).ToArray());
-            Assert.DoesNotContain("Collection;", File.ReadAllText(Directory.GetFiles(shop, "BOCustomer.cs", SearchOption.AllDirectories)[0]));
+            // with collections the child table is written too
+            RunExample(cdp, "ShopSp", "shop.orders");
+            Assert.Equal(new[] { "BOOrderLine.cs", "BOOrders.cs" }, Files(business, "BO*.cs").OrderBy(f => f).ToArray());
+            Assert.Contains("List<BOOrderLine> _boOrderLineCollection;", File.ReadAllText(Path.Combine(business, "BOOrders.cs")));
             Compile(Path.Combine(shop, "Sp.Business", "Sp.Business.csproj"));
         }
 
@@ -171,7 +175,7 @@ namespace Tests
             string file = Path.Combine(root, "Old.cdp");
             File.WriteAllText(file, string.Format(@"<configuration><version>4.9</version><project>
 <projectname>Old</projectname><projectlocation>{0}</projectlocation><codelanguage>CS</codelanguage>
-<generalsettings><automaticallymodifyprojectfiles>False</automaticallymodifyprojectfiles><genrepositorypattern>True</genrepositorypattern></generalsettings>
+<generalsettings><automaticallymodifyprojectfiles>False</automaticallymodifyprojectfiles></generalsettings>
 <datasources><mysql1datasource><datasourceid>5a1c9a52-0000-4000-8000-000000000009</datasourceid><datasourcename>OldShop</datasourcename>
 <host>127.0.0.1</host><port>3306</port><schemaname>shop</schemaname><mysqlusername>shop</mysqlusername><mysqlpassword>shop</mysqlpassword>
 <dao_classprefix>DAO</dao_classprefix><dao_classnamespace>Old.Data</dao_classnamespace><dao_classoutputfilepath>{1}</dao_classoutputfilepath>
@@ -186,7 +190,7 @@ namespace Tests
 
             string[] files = Files(Path.Combine(root, "Out"), "*.cs");
             Assert.Contains("DAOCustomer.cs", files);
-            Assert.Contains("BOCustomerRepository.cs", files);
+            Assert.Contains("BOCustomer.cs", files);
         }
 
         static MYSQL1_DataSourceController Controller(string schema, string prefixesToIgnore = "")

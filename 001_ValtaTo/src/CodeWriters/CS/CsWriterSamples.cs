@@ -130,7 +130,7 @@ namespace ValtaTo.CodeWriters.CS
 					WriteMainFrame(generalSettings, sClassName, sw, arrBOClassPrefixes);
 					sw.Close();
 				}
-				arrDependencyIncludeCompileFiles.Add(new DependencyIncludeFile(sFile + ".Designer.cs", sFile + ".cs", DependencyFileType.UserControl));
+				arrDependencyIncludeCompileFiles.Add(new DependencyIncludeFile(sFile + ".Designer.cs", sFile + ".cs", DependencyFileType.Compile));
 
 
 				//Define the things that need to be done as a result of this autogeneration

@@ -2,7 +2,6 @@ using ValtaTo.Common;
 using ValtaTo.Interfaces;
 using ValtaTo.UI.CommonControls;
 using ValtaTo.UI.Preferences;
-using HelpersLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -332,8 +331,7 @@ namespace ValtaTo.UI
         public void Initialize(ISolutionSettings solutionSettings)
         {
             _solutionSettings = solutionSettings;
-            // SolutionLabel binds Content to the whole DataContext, so it shows the settings
-            // object itself.
+            // SolutionLabel binds Content to the SolutionName of this DataContext.
             SolutionLabel.DataContext = _solutionSettings;
 
             this.StandardOptions.Initialize(solutionSettings);

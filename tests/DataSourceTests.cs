@@ -31,6 +31,13 @@ namespace Tests
             return root;
         }
 
+        internal static string ShopSettings()
+        {
+            string cdp = Path.Combine(NewRoot(), "shop.cdp");
+            File.WriteAllText(cdp, File.ReadAllText(Data("shop.cdp")).Replace("DATA/", Path.GetDirectoryName(Data("x")) + "/"));
+            return cdp;
+        }
+
         static IEntityField F(IFieldTypeConverter c, string name, string type, int size, bool key = false)
         {
             return new DbEntityField(c) { FieldName = name, DataType = type, Length = size, Precision = size, IsPrimaryKey = key, IsIdentity = key, IsNullable = !key };
@@ -157,8 +164,7 @@ namespace Tests
         [Fact]
         public void SettingsFileServersEndInErrorsOnRefreshAndXmlFileGenerates()
         {
-            string root = NewRoot(), cdp = Path.Combine(root, "shop.cdp");
-            File.WriteAllText(cdp, File.ReadAllText(Data("shop.cdp")).Replace("DATA/", Path.GetDirectoryName(Data("x")) + "/"));
+            string cdp = ShopSettings();
             var api = new Api();
             api.LoadProject(cdp);
 

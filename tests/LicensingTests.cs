@@ -12,51 +12,43 @@ namespace Tests
     }
 
     /// <summary>
-    /// Needs a fresh install: HOME and MONO_REGISTRY_PATH pointed at empty temporary folders before the test process
-    /// starts (Mono reads both once per process).
+    /// The licence as the Api meets it. Needs a fresh install: HOME and MONO_REGISTRY_PATH pointed at empty temporary
+    /// folders before the test process starts (Mono reads both once per process).
     /// </summary>
     [Collection("Licensing")]
     public class LicensingTests
     {
-        // The start-up evaluation as Api's constructor and MainCtrl run it.
-        private static License Evaluate(out bool allowed)
-        {
-            bool found, professional, standard;
-            int days;
-            string location;
-            allowed = Scenarios.EvaluationScenario(out found, out professional, out standard, out days, out location);
-            return new License(allowed && !found, professional, standard, days, location);
-        }
-
         private static UsageTracker TrialStore() => new SoftwareLicense { LicenseKey = Scenarios.TrialStoreId }.Trial;
 
-        // Api.LoadProject's gate.
-        private static bool MayLoadProject(License license) => license.IsTrial || license.IsProfessional;
+        private static License Load(Api api, string settings)
+        {
+            api.LoadProject(settings);
+            return api.Settings.Licence;
+        }
 
         [Fact]
         public void TrialRunsFromFirstUseAndIsRefusedAfterItsLength()
         {
             Assert.False(string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH")), "set HOME and MONO_REGISTRY_PATH to empty temporary folders");
-            bool allowed;
+            string settings = DataSourceTests.ShopSettings();
             try
             {
-                License license = Evaluate(out allowed);
-                Assert.True(allowed && license.IsTrial && MayLoadProject(license));
+                License license = Load(new Api(), settings);
+                Assert.True(license.IsTrial);
                 Assert.Equal("Trial", license.LicenseDisplay);
                 Assert.Equal(Scenarios.TrialDays - 1, license.RemainingTrialDays); // the UI shows it + 1
 
                 // A later start counts from the stored first use: here the trial's last day.
                 int launches = TrialStore().LaunchCount;
                 TrialStore().DaysSinceFirstUse = Scenarios.TrialDays - 1;
-                license = Evaluate(out allowed);
-                Assert.True(allowed && license.IsTrial && MayLoadProject(license));
+                license = Load(new Api(), settings);
+                Assert.True(license.IsTrial);
                 Assert.Equal(0, license.RemainingTrialDays);
                 Assert.Equal(launches + 1, TrialStore().LaunchCount);
 
                 TrialStore().DaysSinceFirstUse = Scenarios.TrialDays;
-                license = Evaluate(out allowed);
-                Assert.False(allowed || license.IsTrial || MayLoadProject(license));
-                Assert.Equal("Trial expired", license.LicenseDisplay);
+                var refused = Assert.Throws<Exception>(() => new Api().LoadProject(settings));
+                Assert.Contains("only available under the professional license", refused.Message);
             }
             finally
             {
@@ -65,13 +57,13 @@ namespace Tests
         }
 
         [Fact]
-        public void UpgradeWithMadeUpCodeIsRefusedAndLeavesTheLicence()
+        public void InstallLicenseWithMadeUpTextIsRefusedAndLeavesTheLicence()
         {
-            bool allowed;
-            License license = Evaluate(out allowed);
-            string reason = "";
-            Assert.False(Scenarios.UpgradeProLicense(license, "TWFkZSB1cCBsaWNlbmNlIHRleHQ=", ref reason));
-            Assert.NotEmpty(reason);
+            var api = new Api();
+            string result;
+            Assert.False(api.InstallLicense("TWFkZSB1cCBsaWNlbmNlIHRleHQ=", out result));
+            Assert.StartsWith("Invalid license serial code. No licence verification key", result);
+            License license = Load(api, DataSourceTests.ShopSettings());
             Assert.True(license.IsTrial && !license.IsProfessional && !license.IsStandard);
             Assert.Equal(Scenarios.TrialDays - 1, license.RemainingTrialDays);
             Assert.False(File.Exists(Scenarios.LicenseFile));

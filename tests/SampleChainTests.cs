@@ -33,11 +33,7 @@ namespace Tests
         [InlineData("AspCore2")]
         public void SampleAndDataLayerConfig_AreWrittenAndIncludedInTheProject(string kind)
         {
-            bool found, professional, standard;
-            int days;
-            string location;
-            Assert.True(Scenarios.EvaluationScenario(out found, out professional, out standard, out days, out location));
-            var license = new License(!found, professional, standard, days, location);
+            var license = WizardTests.Evaluate();
             string root = Path.Combine(Path.GetTempPath(), "smp" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
             var solution = new SolutionSettings(license, Env) { SolutionName = "Shop", SolutionLocation = root };

@@ -21,7 +21,7 @@ namespace Tests
     {
         private const Enums.Environment Env = Enums.Environment.VisualStudio2017;
 
-        private static License Evaluate()
+        internal static License Evaluate()
         {
             bool found, professional, standard;
             int days;

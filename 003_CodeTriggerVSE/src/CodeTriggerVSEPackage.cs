@@ -84,8 +84,8 @@ namespace CodeTriggerVSE
                 mcs.AddCommand(menuItem);
             }
             // Created at package load so the control's delegates are wired before the user opens
-            // the window. The show handler wires them again, which is harmless because they are
-            // plain assignments.
+            // the window. The show handler wires them again, which is harmless because each step
+            // only replaces what the first run set.
             ToolWindowPane window = this.FindToolWindow(typeof(CodeTriggerToolWindow), 0, true);
             if (null != window)
                 SetupCodeTriggerCtrl(window);

@@ -191,7 +191,7 @@ namespace ValtaTo.CodeWriters
                 trackingWriter.Close();
             }
 
-            // Now write  data into the new Config file.
+            // Now write  data into the Config file.
             WriteWcfServiceConfig(generalSettings, configFileName, dataSources, reportResultLineDelegate, ref arrThingsToDo);
 
             reportResultLineDelegate("complete.\r\n");

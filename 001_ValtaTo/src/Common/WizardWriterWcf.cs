@@ -95,8 +95,8 @@ namespace ValtaTo.Common
     }
 
     /// <summary>
-    /// The order matters here. Web and Wpf removal run before UpdateSolutionNamespace, because they
-    /// match the template solution name and the unrenamed project paths.
+    /// The order matters here. Wcf, Web and Wpf removal run before UpdateSolutionNamespace, because
+    /// they match the template solution name and the unrenamed project paths.
     /// </summary>
     private static string writeProjectMultiTier(string targetFilenameBase, string targetNamespace,
       bool multiWebProject, bool multiWpfProject, bool multiWcfProject, Enums.Environment environment,
@@ -124,7 +124,7 @@ namespace ValtaTo.Common
 
       Console.WriteLine(@"Updating wcf layer project file");
       // The first assignment replaces whatever projectPaths held. Later layers are appended with
-      // "|", in the order Wcf, data, business, Web, Wpf.
+      // "|", in the order Wcf (when chosen), data, business, Web, Wpf.
       projectPaths = "";
       if (multiWcfProject)
         projectPaths = UpdateWcfNamespace(targetFilenameBase, sourceNamespace, targetNamespace, createGuids,

@@ -222,9 +222,9 @@ namespace ValtaTo.DataSources
 
         private void RefreshSchemaFromXsdFile()
         {
-            // Clear runs on the old instance, which bound listeners see as a reset, and then the
-            // field is replaced. Anyone holding the old collection sees no further changes and
-            // must re-read SchemaObjectCollection after the event.
+            // Clear runs on the old instance, which bound listeners see as a reset. With an XSD file
+            // the field is then replaced: anyone holding the old collection sees no further changes
+            // and must re-read SchemaObjectCollection after the event.
             SchemaObjectCollection.Clear();
 
             // Any exception from reading the schema propagates to the caller; RefreshDataSource

@@ -6,7 +6,7 @@ namespace ValtaTo.Interfaces
 
 
 		/// <summary>
-		/// includeFiles and subTypes are both passed as arrays for one project file.
+		/// includeFiles and the optional subTypes are arrays for one project file.
 		/// </summary>
 		void IncludeCompileFiles(string projectFile, string[] includeFiles, string[] subTypes = null);
 		void IncludeContentFiles(string projectFile, string[] includeFiles, bool copyToOutput = false);

@@ -1,9 +1,12 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
+using Microsoft.CSharp;
 using ValtaTo.CodeWriters;
 using ValtaTo.CodeWriters.CS;
 using ValtaTo.Common;
@@ -57,10 +60,21 @@ namespace Tests
             if (kind == "WpfMvvm") ((LinkedProjectSettingsWpf)linked).UseMvvm = true;
 
             BuildDomain(source);
+            var config = new ConfigWriter();
+            bool web = kind == "Mvc" || kind == "AspCore2";
+            if (web)
+            {
+                // The data layer first (ShootBtn_Click: the paths checked, then the writers Api.CodeWriterFactory picks for MySQL).
+                var generated = new List<ThingsToDoMessage>();
+                string log = "";
+                Assert.True(project.ValidateOutputFilePaths(ref log), log);
+                source.ShootAsync(l => log += l, new CsCodeWriterComposite(new ValtaTo.CodeWriters.CS.MYSQL1.CsWriterDataObjects(new ValtaTo.CodeWriters.CS.MYSQL1.MYSQLSpWriter()), new CsWriterBusinessObjects(), config, new VisualStudioProjectWriter()), true, ref generated);
+                while (source.CodeGenerationInProgress) Thread.Sleep(50);
+                Assert.False(log.Contains("Error occurred"), log);
+            }
 
             // MainCtrl: CreateWriterSampleInstance, the sample writer, WriteProjectConfigAndCommonDataLayerConfig,
             // WriteSampleProjectSettings.
-            var config = new ConfigWriter();
             IWriterSamples writer = new CsWriterSamples(config, config, config, config, new VisualStudioProjectWriter());
             var sources = new List<IDataSource> { source };
             var files = new List<DependencyIncludeFile>();
@@ -89,6 +103,21 @@ namespace Tests
             Assert.Contains("Server=127.0.0.1;Port=3306;Database=shop", File.ReadAllText(linked.ProjectDbConfigFileNameLocal));
             if (kind == "Mvc")
                 Assert.True(projectFile.Contains("Shop.Data.csproj") && projectFile.Contains("Shop.Business.csproj"));
+            // The plain C# under the samples (data and business layers, the template's IUnitOfWork, UnitOfWorkImp) compiles,
+            // and IUnitOfWork has every member the controllers call on it.
+            if (web)
+            {
+                string controllers = linked.ProjectFolderLocal.Replace('\\', '/') + "/SampleApiControllers";
+                var cs = new[] { source.DAOPreferences.ImplementationFolder, source.DAOPreferences.InterfaceFolder, source.BOPreferences.ImplementationFolder, source.BOPreferences.InterfaceFolder }
+                    .SelectMany(d => Directory.GetFiles(d.Replace('\\', '/'), "*.cs")).Concat(new[] { controllers + "/UnitOfWorkImp.cs" }).ToArray();
+                var refs = new[] { "System.dll", "System.Core.dll", "System.Data.dll", "System.Configuration.dll", "System.Xml.dll", typeof(MySql.Data.MySqlClient.MySqlConnection).Assembly.Location };
+                CompilerResults res = new CSharpCodeProvider().CompileAssemblyFromFile(new CompilerParameters(refs) { GenerateInMemory = true }, cs);
+                Assert.False(res.Errors.HasErrors, string.Join("\n", res.Errors.Cast<CompilerError>().Where(e => !e.IsWarning)));
+                Type uow = res.CompiledAssembly.GetType(source.BOPreferences.ClassNamespace + ".Interfaces.IUnitOfWork", true);
+                var calls = Directory.GetFiles(controllers, "*Controller.cs").SelectMany(f => Regex.Matches(File.ReadAllText(f), @"uow\.(\w+)\(").Cast<Match>()).Select(m => m.Groups[1].Value).Distinct().ToList();
+                Assert.Equal(4, calls.Count);
+                Assert.All(calls, c => Assert.NotNull(uow.GetMethod(c)));
+            }
             // The WinForms main frame is a Form: compiled, not marked as a user control.
             if (kind == "Winf")
                 Assert.Equal("Compile", XDocument.Parse(projectFile).Descendants().Single(e => (string)e.Attribute("Include") == "ClassicSample\\MainFrame.cs" && !e.HasElements).Name.LocalName);

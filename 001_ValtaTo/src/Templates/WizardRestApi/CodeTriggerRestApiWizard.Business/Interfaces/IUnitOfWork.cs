@@ -1,6 +1,10 @@
 namespace CodeTriggerRestApiWizard.Business.Interfaces
 {
-    public interface IUnitOfWork
+    public partial interface IUnitOfWork
     {
+        void Create(IUnitOfWorkEntity busObj);
+        void Update(IUnitOfWorkEntity busObj);
+        void Delete(IUnitOfWorkEntity busObj);
+        bool Commit(out string message);
     }
 }

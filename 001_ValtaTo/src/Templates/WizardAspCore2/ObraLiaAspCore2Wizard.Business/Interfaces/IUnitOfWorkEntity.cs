@@ -1,0 +1,6 @@
+namespace ObraLiaAspCore2Wizard.Business.Interfaces
+{
+    public interface IUnitOfWorkEntity
+    {
+    }
+}

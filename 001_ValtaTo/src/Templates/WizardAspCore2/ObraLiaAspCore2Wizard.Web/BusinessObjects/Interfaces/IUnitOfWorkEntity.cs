@@ -1,0 +1,6 @@
+namespace ObraLiaAspCore2Wizard.BusinessObjects.Interfaces
+{
+    public interface IUnitOfWorkEntity
+    {
+    }
+}

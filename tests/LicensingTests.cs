@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Cryptography;
+using System.Reflection;
 using ValtaTo.Common;
 using Xunit;
 
@@ -18,7 +18,28 @@ namespace Tests
     [Collection("Licensing")]
     public class LicensingTests
     {
-        private static UsageTracker TrialStore() => new SoftwareLicense { LicenseKey = Scenarios.TrialStoreId }.Trial;
+        // The licence internals stay internal: the test reaches the trial length and the trial store (to age it) by
+        // reflection, as Scenarios does.
+        private const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+        private static readonly Type Scenarios = typeof(Api).Assembly.GetType("ValtaTo.Common.Scenarios");
+        private static T Const<T>(string name) => (T)Scenarios.GetField(name, Any).GetValue(null);
+        private static readonly int TrialDays = Const<int>("TrialDays");
+
+        private static object TrialStore()
+        {
+            var license = Activator.CreateInstance(typeof(Api).Assembly.GetType("Cryptography.SoftwareLicense"), true);
+            license.GetType().GetProperty("LicenseKey", Any).SetValue(license, Const<string>("TrialStoreId"));
+            return license.GetType().GetProperty("Trial", Any).GetValue(license);
+        }
+
+        private static object Store(string member, object value = null)
+        {
+            object store = TrialStore();
+            PropertyInfo property = store.GetType().GetProperty(member, Any);
+            if (property == null) return store.GetType().GetMethod(member, Any).Invoke(store, null);
+            if (value != null) property.SetValue(store, value);
+            return property.GetValue(store);
+        }
 
         private static License Load(Api api, string settings)
         {
@@ -36,23 +57,23 @@ namespace Tests
                 License license = Load(new Api(), settings);
                 Assert.True(license.IsTrial);
                 Assert.Equal("Trial", license.LicenseDisplay);
-                Assert.Equal(Scenarios.TrialDays - 1, license.RemainingTrialDays); // the UI shows it + 1
+                Assert.Equal(TrialDays - 1, license.RemainingTrialDays); // the UI shows it + 1
 
                 // A later start counts from the stored first use: here the trial's last day.
-                int launches = TrialStore().LaunchCount;
-                TrialStore().DaysSinceFirstUse = Scenarios.TrialDays - 1;
+                int launches = (int)Store("LaunchCount");
+                Store("DaysSinceFirstUse", TrialDays - 1);
                 license = Load(new Api(), settings);
                 Assert.True(license.IsTrial);
                 Assert.Equal(0, license.RemainingTrialDays);
-                Assert.Equal(launches + 1, TrialStore().LaunchCount);
+                Assert.Equal(launches + 1, (int)Store("LaunchCount"));
 
-                TrialStore().DaysSinceFirstUse = Scenarios.TrialDays;
+                Store("DaysSinceFirstUse", TrialDays);
                 var refused = Assert.Throws<Exception>(() => new Api().LoadProject(settings));
                 Assert.Contains("only available under the professional license", refused.Message);
             }
             finally
             {
-                TrialStore().Reset();
+                Store("Reset");
             }
         }
 
@@ -65,8 +86,8 @@ namespace Tests
             Assert.StartsWith("Invalid license serial code. No licence verification key", result);
             License license = Load(api, DataSourceTests.ShopSettings());
             Assert.True(license.IsTrial && !license.IsProfessional && !license.IsStandard);
-            Assert.Equal(Scenarios.TrialDays - 1, license.RemainingTrialDays);
-            Assert.False(File.Exists(Scenarios.LicenseFile));
+            Assert.Equal(TrialDays - 1, license.RemainingTrialDays);
+            Assert.False(File.Exists(Const<string>("LicenseFile")));
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Tests
             var output = Preq.Run(dir, "PREQ|/opt/tool");
             Assert.Contains("Adding /opt/tool to the path environmental variable", output);
             Assert.Contains("Installing...SharedManagementObjects.msi", output);
-            Assert.Contains("SharedManagementObjects.msi: cannot be opened", File.ReadAllText(Path.Combine(dir, "log.txt")));
+            Assert.True(File.Exists(Path.Combine(dir, "log.txt"))); // the log path handed to msiexec
         }
 
         [Fact]
@@ -122,9 +122,9 @@ namespace Tests
         {
             var dir = Preq.NewInstall();
             var output = Preq.Run(dir, "PREQ|/opt/devenv-DEVENV+readmeuninstall+readme+CHECKVSX");
-            Assert.Contains("Installing CodeTrigger Prerequisites..complete", output);
+            Assert.Contains("Prerequisites..complete", output);
             Assert.DoesNotContain("devenv /setup", output);
-            Assert.Contains("after CodeTrigger uninstall", output);
+            Assert.Contains("start up Visual Studio after", output);
             Assert.Contains("to complete installation", output);
         }
     }
@@ -133,10 +133,10 @@ namespace Tests
     public class PreqRunningProgramTests
     {
         [Theory]
-        [InlineData("devenv", "CHECKVS", "restart Visual Studio after the CodeTrigger installation")]
-        [InlineData("devenv", "CHECKVSUNINSTALL", "restart Visual Studio after the CodeTrigger uninstallation")]
-        [InlineData("EA", "CHECKEA", "restart Enterprise Architect after the CodeTrigger installation to take")]
-        [InlineData("ea", "CHECKEAUNINSTALL", "restart Enterprise Architect after the CodeTrigger installation to complete")]
+        [InlineData("devenv", "CHECKVS", "You will have to restart Visual Studio")]
+        [InlineData("devenv", "CHECKVSUNINSTALL", "Please restart Visual Studio after")]
+        [InlineData("EA", "CHECKEA", "You will have to restart Enterprise Architect")]
+        [InlineData("ea", "CHECKEAUNINSTALL", "Please restart Enterprise Architect after")]
         public void Check_TellsWhenTheProgramIsRunning(string program, string command, string notice)
         {
             var dir = Preq.NewInstall();

@@ -21,13 +21,12 @@ namespace Tests
     {
         private const Enums.Environment Env = Enums.Environment.VisualStudio2017;
 
+        // The licence as the Api's start-up evaluation gives it.
         internal static License Evaluate()
         {
-            bool found, professional, standard;
-            int days;
-            string location;
-            Assert.True(Scenarios.EvaluationScenario(out found, out professional, out standard, out days, out location));
-            return new License(!found, professional, standard, days, location);
+            var api = new Api();
+            api.LoadProject(DataSourceTests.ShopSettings());
+            return api.Settings.Licence;
         }
 
         // options: m multi-tier, i ASP.NET Identity, w WCF service, c Web and Wpf clients, x added to an open solution.

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using Cryptography;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 namespace ValtaTo.Common
 {
     /// <summary>

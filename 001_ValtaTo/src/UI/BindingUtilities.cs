@@ -22,12 +22,16 @@ namespace ValtaTo.UI
         }
 
         /// <summary>
-        /// notify raises PropertyChanged for the bindings at once.
+        /// notify raises PropertyChanged for the bindings at once. A data source already held is
+        /// not added (nor listened to) again.
         /// </summary>
         public void AddBindableDataSource(IDataSource dataSource, bool notify)
         {
-            dataSource.OnCodeGenerationStatusChanged += DataSource_OnCodeGenerationStatusChanged;
-            _dataSources.Add(dataSource);
+            if (!_dataSources.Contains(dataSource))
+            {
+                dataSource.OnCodeGenerationStatusChanged += DataSource_OnCodeGenerationStatusChanged;
+                _dataSources.Add(dataSource);
+            }
             if (notify) RaisePropertyChanged();
         }
 

@@ -389,9 +389,9 @@ namespace ValtaTo.UI
                 bool isMvcAny = false;
                 bool isAspCore2 = false;
                 bool mvcIdentity = false;
-                // RestApi, Mvc and AspCore2 all use the Mvc linked project. Microservice and both
-                // class-library types read the Microservice linked project. Other types leave
-                // mainProjectSettings null, so no config is written for them.
+                // RestApi, Mvc and AspCore2 all use the Mvc linked project. Microservice reads the
+                // Microservice linked project and both class-library types the ClassLib one. Other
+                // types leave mainProjectSettings null, so no config is written for them.
                 switch (prj.WizardProjectType)
                 {
                     case WizardProjectType.Microservice:
@@ -408,7 +408,7 @@ namespace ValtaTo.UI
 
                     case WizardProjectType.ClassLib:
                     case WizardProjectType.NetCore2ClassLib:
-                        mainProjectSettings = proj.GeneralSettings.LinkedProject(LinkedProjectType.Microservice);
+                        mainProjectSettings = proj.GeneralSettings.LinkedProject(LinkedProjectType.ClassLib);
                         break;
                     default:
                         break;
@@ -479,9 +479,9 @@ namespace ValtaTo.UI
                     //connect to new datasource
 
                     string errMsg = "";
-                    // The added project is taken to be the last entry in Projects.
-                    _solutionSettings.Projects[_solutionSettings.Projects.Count - 1].ListDataSources[0].ConnectionStatus = Enums.ConnectionStatus.Unverified;
-                    _solutionSettings.Projects[_solutionSettings.Projects.Count - 1].ListDataSources[0].RefreshDataSource(out errMsg);
+                    // The added project is the one the wizard inserted at index 0 and selected.
+                    proj.ListDataSources[0].ConnectionStatus = Enums.ConnectionStatus.Unverified;
+                    proj.ListDataSources[0].RefreshDataSource(out errMsg);
                     if (_bindingUtilities.DataSourceConnected)
                     {
                         ShowTabControl(true, 3);
@@ -1047,9 +1047,9 @@ namespace ValtaTo.UI
             // The function is called as soon as it is assigned, so it must not be null.
             // Environment starts as Unknown, so a null or empty reply leaves it there. Matching
             // ignores case, and the first match wins. For example, "Visual Studio - Version:15.0"
-            // gives VisualStudio2017, while "Visual Studio - Version:16.0" falls through to
-            // VisualStudio2013. Assign it before opening or creating a project, since both read
-            // the environment.
+            // gives VisualStudio2017, and so does a newer version such as "Visual Studio -
+            // Version:17.0"; other Visual Studio replies fall through to VisualStudio2013. Assign
+            // it before opening or creating a project, since both read the environment.
             set 
             { 
                 _environment = Enums.Environment.Unknown;
@@ -1096,7 +1096,8 @@ namespace ValtaTo.UI
                 {
                     _environment = Enums.Environment.VisualStudio2015;
                 }
-                else if (typeOfProject.Contains("VISUAL STUDIO - VERSION:15"))
+                else if (typeOfProject.Contains("VISUAL STUDIO - VERSION:15") || (typeOfProject.Contains("VISUAL STUDIO - VERSION:")
+                    && int.TryParse(typeOfProject.Substring(typeOfProject.IndexOf("VERSION:") + 8).Split('.')[0], out int newerVersion) && newerVersion > 15))
                 {
                     _environment = Enums.Environment.VisualStudio2017;
                 }

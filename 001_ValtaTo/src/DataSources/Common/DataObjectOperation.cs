@@ -9,7 +9,7 @@ namespace ValtaTo.DataSources.Common
     /// One generated operation of a data object: its procedure and its input, output and select
     /// fields. Outputs that are also inputs are passed both ways.
     /// </summary>
-    public sealed class DataObjectOperation : IDataObjectOperation
+    public sealed class DataObjectOperation : INotifyPropertyChanged, IDataObjectOperation
     {
         private bool _selected;
         private bool _isLocked;
@@ -63,7 +63,7 @@ namespace ValtaTo.DataSources.Common
         public bool IsLocked
         {
             get { return _isLocked; }
-            set { if (_isLocked != value) { _isLocked = value; RaisePropertyChanged("IsLocked"); } }
+            set { if (_isLocked != value) { _isLocked = value; RaisePropertyChanged("IsLocked"); RaisePropertyChanged("Selected"); } }
         }
 
         public List<IEntityField> InputFields { get; private set; }

@@ -107,11 +107,11 @@ namespace ValtaTo.UI.CommonControls
 			if( _wizardData.CreateSolutionFolder ) 
 			{
 				// With a solution folder the projects sit one level deeper. For example, working
-				// folder C:\Work and safe name Shop give C:\Work\Shop\Shop.RestApi.
+				// folder C:\Work and safe name Shop give C:\Work\Shop\Shop.Web.
 				projectFilePath += @"\" + _wizardData.SafeProjectName;
 			}
 
-			var restApiFolder = new System.IO.DirectoryInfo(projectFilePath + @"\" + _wizardData.SafeProjectName + @".RestApi" );
+			var restApiFolder = new System.IO.DirectoryInfo(projectFilePath + @"\" + _wizardData.SafeProjectName + @".Web" );
 			if( restApiFolder.Exists ) // if filepath-name already exists on disk
 			{
                 SetError(restApiFolder.FullName + " Folder already exists on disk. Please select a different project name/folder"); 

@@ -121,20 +121,24 @@ namespace ValtaTo.UI.CommonControls
             }
 
             // The existence checks must look where the projects will be created. For example, with
-            // working folder C:\Work and safe name Shop, this checks C:\Work\Shop\Shop.Mvc when a
-            // solution folder is made, and otherwise C:\Work\Shop.Mvc.
+            // working folder C:\Work and safe name Shop, this checks C:\Work\Shop\Shop.Wcf when a
+            // solution folder is made, and otherwise C:\Work\Shop.Wcf.
             if (_viewmodel.CreateSolutionFolder)
             {
                 projectFolder = projectFolder + "\\" + _viewmodel.SafeProjectName;
             }
 
-            // Each generated project folder is checked in turn, and only the first one found on
-            // disk is reported, with its full path.
-            var projectMvcFolder = new System.IO.DirectoryInfo(projectFolder + "\\" + _viewmodel.SafeProjectName + ".Mvc");
-            if (projectMvcFolder.Exists)
+            // Each generated project folder (the Wcf, Web and Wpf ones when chosen) is checked in
+            // turn, and only the first one found on disk is reported, with its full path.
+            string[] chosenLayerProjectNames = { _viewmodel.MultiWcfProject ? _viewmodel.WcfProjectName : "", _viewmodel.MultiWebProject ? _viewmodel.WebProjectName : "", _viewmodel.MultiWpfProject ? _viewmodel.WpfProjectName : "" };
+            foreach (string layerProjectName in chosenLayerProjectNames)
             {
-                SetError(projectMvcFolder.FullName + " Folder already exists on disk. Please select a different project name/folder");
-                return false;
+                var projectLayerFolder = new System.IO.DirectoryInfo(projectFolder + "\\" + layerProjectName);
+                if (layerProjectName != "" && projectLayerFolder.Exists)
+                {
+                    SetError(projectLayerFolder.FullName + " Folder already exists on disk. Please select a different project name/folder");
+                    return false;
+                }
             }
 
             var projectBusinessFolder = new System.IO.DirectoryInfo(projectFolder + "\\" + _viewmodel.BusinessProjectName);

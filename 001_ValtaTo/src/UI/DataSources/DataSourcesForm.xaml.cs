@@ -51,7 +51,7 @@ namespace ValtaTo.UI.DataSources {
                         m_msqlcontrol.Visibility = Visibility.Visible;
                         break;
                     case Enums.DataSourceType.XMLFILE:
-                        m_XmlFilecontrol.Initialize(ds);
+                        m_XmlFilecontrol.Initialize(ds, m_project.DefaultParentFolder);
                         PreferencesPanel.Children.Add(m_XmlFilecontrol);
                         m_XmlFilecontrol.Visibility = Visibility.Visible;
                         break;

@@ -298,7 +298,7 @@ function showedit(id, isnew) {{
         $(""#updatebtn"").html(""Add"");
     }}
     else {{
-        $(""#{CsPropertyName(keyField.FieldName)}"").attr('readonly');
+        $(""#{CsPropertyName(keyField.FieldName)}"").attr('readonly', 'readonly');
         $(""#formcaption"").html(""Edit item"");
         $(""#updatebtn"").html(""Update"");
         geteditdetails(id);

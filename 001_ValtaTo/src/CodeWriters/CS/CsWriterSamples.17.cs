@@ -222,7 +222,7 @@ function showedit(id, isnew) {{
         $(""#updatebtn"").html(""Add"");
     }}
     else {{
-        $(""#{CsPropertyName(pkField.FieldName)}"").attr('readonly');
+        $(""#{CsPropertyName(pkField.FieldName)}"").attr('readonly', 'readonly');
         $(""#formcaption"").html(""Edit item"");
         $(""#updatebtn"").html(""Update"");
         geteditdetails(id);

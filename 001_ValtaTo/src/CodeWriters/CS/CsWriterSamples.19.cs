@@ -155,7 +155,7 @@ namespace ValtaTo.CodeWriters.CS
                         {
                             writer.WriteLine("\t\t\t\t\t\t\t<asp:Label runat=\"server\" ID=\"{0}GridTxtBx\" BackColor=\"LightYellow\" ForeColor=\"Black\" Text='<%# Bind(\"{0}\") %>' Width=\"98%\" BorderStyle=\"None\"  Font-Size=\"X-Small\"></asp:Label>", CsPropertyName(field.FieldName));
                         }
-                        writer.WriteLine("\t\t\t\t\t\t</EditItemTemplate>"); writer.WriteLine("\t\t\t\t\t\t<FooterStyle BackColor=\"White\" Height=\"26px\" />"); writer.WriteLine("\t\t\t\t\t\t<FooterTemplate>");
+                        writer.WriteLine("\t\t\t\t\t\t</EditItemTemplate>"); writer.WriteLine("\t\t\t\t\t\t<FooterTemplate>");
                         if (field.IsForeignKey)
                         {
                             writer.WriteLine("\t\t\t\t\t\t\t<asp:DropDownList runat=\"server\" AutoPostBack=\"false\" Enabled=\"true\" BackColor=\"White\" ForeColor=\"Green\" DataValueField=\"{0}\" DataTextField=\"{1}\" ID=\"{2}DropDownList\" Font-Size=\"X-Small\" BorderStyle=\"None\" Width=\"100%\" />", CsPropertyName(field.ForeignKeyReference.PrimaryKeyField), CsPropertyName(field.ForeignKeyReference.PrimaryKeyDisplayField), CsPropertyName(field.FieldName));
@@ -164,7 +164,7 @@ namespace ValtaTo.CodeWriters.CS
                         {
                             // The insert box uses the GridNewTxtBx suffix, so code can find it
                             // apart from the edit box GridTxtBx.
-                            writer.WriteLine("\t\t\t\t\t\t\t<asp:TextBox runat=\"server\" ID=\"{0}GridNewTxtBx\" BackColor=\"White\" ForeColor=\"Green\" Text='<%# Bind(\"{0}\") %>' Width=\"98%\" BorderStyle=\"None\"  Font-Size=\"X-Small\"></asp:TextBox>", CsPropertyName(field.FieldName));
+                            writer.WriteLine("\t\t\t\t\t\t\t<asp:TextBox runat=\"server\" ID=\"{0}GridNewTxtBx\" BackColor=\"White\" ForeColor=\"Green\" Text=\"\" Width=\"98%\" BorderStyle=\"None\"  Font-Size=\"X-Small\"></asp:TextBox>", CsPropertyName(field.FieldName));
                         }
                         writer.WriteLine("\t\t\t\t\t\t</FooterTemplate>");
                     }

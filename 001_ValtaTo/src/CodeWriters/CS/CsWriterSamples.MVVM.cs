@@ -60,7 +60,7 @@ namespace ValtaTo.CodeWriters.CS
 				foreach(BusinessObject bo in dataSource.BusinessObjectCollection)
 				{
 					if(bo.Selected)
-						swOut.WriteLine("			_viewModels.Add(new {0}ViewModel());", bo.DataObject.StrippedEntityName);
+						swOut.WriteLine("			_viewModels.Add(new {0}ViewModel() {{ DisplayName = \"{0}\"}});", bo.DataObject.StrippedEntityName);
 				}
 			}
 			swOut.WriteLine("			");
@@ -84,7 +84,7 @@ namespace ValtaTo.CodeWriters.CS
 						swOut.WriteLine("			}");
 						// A view model is created, given the entity name as its display name, and
 						// added only when none was found. Instances added by the constructor get
-						// no display name here.
+						// their display name there.
 						swOut.WriteLine("			if({0}ViewModel == null)", bo.ParameterName);
 						swOut.WriteLine("			{");
                         // Doubled braces are escaped for String.Format and come out as single

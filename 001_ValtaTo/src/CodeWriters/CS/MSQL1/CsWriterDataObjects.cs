@@ -1617,7 +1617,7 @@ namespace ValtaTo.CodeWriters.CS.MSQL1
 				idoStreamW.WriteLine("\t\t{");
 				idoStreamW.WriteLine("\t\t\tstring quote = \"\";");
 				idoStreamW.WriteLine("\t\t\tstring propValue = Formatter != null ? Formatter(PropertyValue) : PropertyValue.ToString();");
-				idoStreamW.WriteLine("\t\t\treturn \"[\" + PropertyName + \"] IN (\" + quote + propValue + quote + \")\";");
+				idoStreamW.WriteLine("\t\t\treturn \"[\" + PropertyName.Replace(\"]\", \"]]\") + \"] IN (\" + quote + propValue + quote + \")\";");
 				idoStreamW.WriteLine("\t\t}");
 				idoStreamW.WriteLine("\t}");
 				idoStreamW.WriteLine("");
@@ -1629,7 +1629,7 @@ namespace ValtaTo.CodeWriters.CS.MSQL1
 				idoStreamW.WriteLine("\t\t\tstring quote = \"\";");
 				idoStreamW.WriteLine("\t\t\tstring propValue = Formatter != null ? Formatter(PropertyValue) : PropertyValue.ToString();");
 				idoStreamW.WriteLine("\t\t\tpropValue = propValue.Replace(\"\\\"\", \"'\");");
-				idoStreamW.WriteLine("\t\t\treturn \"[\" + PropertyName + \"] IN (\" + quote + propValue + quote + \")\";");
+				idoStreamW.WriteLine("\t\t\treturn \"[\" + PropertyName.Replace(\"]\", \"]]\") + \"] IN (\" + quote + propValue + quote + \")\";");
 				idoStreamW.WriteLine("\t\t}");
 				idoStreamW.WriteLine("\t}");
 				idoStreamW.WriteLine("");
@@ -1689,7 +1689,7 @@ namespace ValtaTo.CodeWriters.CS.MSQL1
 				idoStreamW.WriteLine("\t\t\tstring propValue1 = Formatter != null ? Formatter(PropertyValue1) : PropertyValue1.ToString();");
 				idoStreamW.WriteLine("\t\t\tstring propValue2 = Formatter != null ? Formatter(PropertyValue2) : PropertyValue2.ToString();");
 				idoStreamW.WriteLine("\t\t\tstring columnName = PropertyName.Replace(\"]\", \"]]\");");
-				idoStreamW.WriteLine("\t\t\treturn \"[\" + columnName + \"] > '\" + propValue1.Replace(\"'\", \"''\") + \"' AND [\" + columnName + \"] < '\" + propValue2.Replace(\"'\", \"''\") + \"'\";");
+				idoStreamW.WriteLine("\t\t\treturn \"[\" + columnName + \"] >= '\" + propValue1.Replace(\"'\", \"''\") + \"' AND [\" + columnName + \"] <= '\" + propValue2.Replace(\"'\", \"''\") + \"'\";");
 				idoStreamW.WriteLine("\t\t}");
 				idoStreamW.WriteLine("\t}");
 				idoStreamW.WriteLine("");

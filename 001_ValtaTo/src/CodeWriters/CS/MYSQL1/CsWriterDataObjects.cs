@@ -2237,7 +2237,7 @@ namespace ValtaTo.CodeWriters.CS.MYSQL1
 				csCodeStreamWriter.WriteLine(@"			string propValue2 = Formatter != null ? Formatter(PropertyValue2) : PropertyValue2.ToString();");
 				csCodeStreamWriter.WriteLine("\t\t\tpropValue1 = (propValue1 ?? \"\").Replace(\"\\\\\", \"\\\\\\\\\").Replace(\"'\", \"''\");");
 				csCodeStreamWriter.WriteLine("\t\t\tpropValue2 = (propValue2 ?? \"\").Replace(\"\\\\\", \"\\\\\\\\\").Replace(\"'\", \"''\");");
-				csCodeStreamWriter.WriteLine("\t\t\treturn \"`\" + PropertyName + \"` > '\" + propValue1 + \"' AND `\" + PropertyName + \"` < '\" + propValue2 + \"'\";");
+				csCodeStreamWriter.WriteLine("\t\t\treturn \"`\" + PropertyName + \"` >= '\" + propValue1 + \"' AND `\" + PropertyName + \"` <= '\" + propValue2 + \"'\";");
 				csCodeStreamWriter.WriteLine(@"		}");
 				csCodeStreamWriter.WriteLine(@"	}");
 				csCodeStreamWriter.WriteLine(@"");

@@ -753,7 +753,7 @@ namespace ValtaTo.CodeWriters.CS.MSQL1
 
         public IEntityField CreateErrorMsgField()
         {
-            return NewErrorCodeField;
+            return NewErrorMsgField;
         }
 
         public static IEntityField NewErrorMsgField

@@ -940,7 +940,8 @@ namespace ValtaTo.CodeWriters.CS.MYSQL1
 			if(!isReturnCount)
 				streamW.WriteLine(@"");
 
-			_writeUpdatedObjectOutputReturn(streamW, (IDataSource)mySql1DataSource, op);
+			if(!isSharedConnection)
+				_writeUpdatedObjectOutputReturn(streamW, (IDataSource)mySql1DataSource, op);
 			streamW.WriteLine(@"");
 
 			// and load the result set and return it for the GetAll

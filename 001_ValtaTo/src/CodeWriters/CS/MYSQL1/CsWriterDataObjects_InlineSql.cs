@@ -289,7 +289,8 @@ namespace ValtaTo.CodeWriters.CS.MYSQL1
 				streamW.WriteLine("");
 
 			// Update passed DomainObjects
-			_writeUpdatedObjectOutputReturn(streamW, mysql1DataSource, op);
+			if(!blEnableOutput)
+				_writeUpdatedObjectOutputReturn(streamW, mysql1DataSource, op);
 			streamW.WriteLine("");
 
 			if(blDataProjection)

@@ -256,7 +256,7 @@ namespace ValtaTo.CodeWriters.CS.MYSQL1
 				|| testType == "double?"
 				|| testType == "decimal?"
 				|| testType == "float?"
-				|| testType == "byte?"
+				|| testType == "Byte?"
 				|| testType == "Guid?"
 				)
 			{

@@ -704,7 +704,7 @@ namespace ValtaTo.CodeWriters.CS.MYSQL1
             streamW.WriteLine ("SELECT ");
             for (int i=0; i<op.OutputFields.Count; i++)
             {
-                streamW.WriteLine(delim + op.OutputFields[i].FieldName);
+                streamW.WriteLine(delim + "`" + op.OutputFields[i].FieldName + "`");
                 delim = ",";
             }
             delim = "";

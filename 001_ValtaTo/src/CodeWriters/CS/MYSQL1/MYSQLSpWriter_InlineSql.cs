@@ -192,7 +192,7 @@ namespace ValtaTo.CodeWriters.CS.MYSQL1
 			streamW.WriteLine("SELECT ");
 			for (int i=0; i < op.OutputFields.Count; i++)
 			{
-				streamW.WriteLine(comma + op.OutputFields[i].FieldName);
+				streamW.WriteLine(comma + "`" + op.OutputFields[i].FieldName + "`");
 				comma = ",";
 			}
 			streamW.WriteLine("FROM `" + op.SchemaName + "`.`" + dbEntityName + "`");

@@ -1835,7 +1835,7 @@ namespace ValtaTo.CodeWriters.CS.OracleSQL1
 				sw.WriteLine("\t\t{");
                 sw.WriteLine("\t\t\tstring propValue1 = Formatter != null ? Formatter(PropertyValue1) : PropertyValue1.ToString();");
                 sw.WriteLine("\t\t\tstring propValue2 = Formatter != null ? Formatter(PropertyValue2) : PropertyValue2.ToString();");
-                sw.WriteLine("\t\t\treturn \"\" + PropertyName + \" > '\" + propValue1.Replace(\"'\", \"''\") + \"' AND \" + PropertyName + \" < '\" + propValue2.Replace(\"'\", \"''\") + \"'\";");
+                sw.WriteLine("\t\t\treturn \"\" + PropertyName + \" >= '\" + propValue1.Replace(\"'\", \"''\") + \"' AND \" + PropertyName + \" <= '\" + propValue2.Replace(\"'\", \"''\") + \"'\";");
 				sw.WriteLine("\t\t}");
 				sw.WriteLine("\t}");
 				sw.WriteLine("");

@@ -311,7 +311,7 @@ namespace ValtaTo.CodeWriters.CS.OracleSQL1
                 || dt == "DateTimeOffset?"
                 || dt == "float?"
 				|| dt == "decimal?"
-				|| dt == "float?"
+				|| dt == "double?"
 				|| dt == "byte?"
                 || dt == "Guid?")
                 return true;

@@ -309,6 +309,7 @@ namespace ValtaTo.Common
                 {
                 
                     Thread th = new Thread(dataSource.GenerateBusinessObjectsAsync);
+                    th.SetApartmentState(ApartmentState.STA);
                     th.Start();
                     Thread.Sleep(2000);
                 }
@@ -354,6 +355,7 @@ namespace ValtaTo.Common
                     }
 
                     Thread tho = new Thread(threadStart);
+                    tho.SetApartmentState(ApartmentState.STA);
 
                     tho.Start();
 

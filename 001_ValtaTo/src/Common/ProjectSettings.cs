@@ -128,6 +128,11 @@ namespace ValtaTo.Common
                                 break;
                         }
 
+                        if (dataSource == null)
+                        {
+                            continue;
+                        }
+
                         dataSource.LoadSettings((XmlNode)dataSourceSetting);
 
                         // A trial counts as unregistered but still gets Professional features; a

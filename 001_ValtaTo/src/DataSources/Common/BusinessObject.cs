@@ -277,9 +277,9 @@ namespace ValtaTo.DataSources.Common
 
 					collection.Notifications = "";
 
-					if (File.Exists(m_preferences.ClassOutputFilePath + "\\Implementation\\" + this.ClassName + ".cs"))
+					if (File.Exists(m_preferences.ClassOutputFilePathLocal + "\\Implementation\\" + this.ClassName + ".cs"))
 					{
-						using (StreamReader inputReader = new StreamReader(m_preferences.ClassOutputFilePath + "\\Implementation\\" + this.ClassName + ".cs"))
+						using (StreamReader inputReader = new StreamReader(m_preferences.ClassOutputFilePathLocal + "\\Implementation\\" + this.ClassName + ".cs"))
 						{
 							string inputStr = inputReader.ReadToEnd();
 							// This is a plain substring test on the existing file for a list typed

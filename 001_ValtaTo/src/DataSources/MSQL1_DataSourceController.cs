@@ -357,7 +357,7 @@ namespace ValtaTo.DataSources
                         if (!(new List<ISchemaObject>(dobj._schemaObjectCollection).Find(SearchPredicates.SchemaObjectByDbSchemaAndEntityName(bo.DataObject.Entity.EntitySchemaName, bo.DataObject.Entity.EntityName))).Selected)
                         {
                             dobj._businessObjectCollection.Remove(bo);
-                            removedBusinessObjects.Add(bo.DataObject.Entity.EntityName, bo);
+                            removedBusinessObjects[bo.DataObject.Entity.EntitySchemaName + "." + bo.DataObject.Entity.EntityName] = bo;
                             i--;
                         }
                     }
@@ -373,8 +373,8 @@ namespace ValtaTo.DataSources
                             // If a kept object has a collection pointing at an entity that was
                             // deselected, that object is restored and its schema object
                             // reselected. Without this, a collection would refer to a missing
-                            // business object. The lookup is by entity name only.
-                            BusinessObject boFound = (BusinessObject)removedBusinessObjects[co.BusinessObject.DataObject.Entity.EntityName];
+                            // business object. The lookup is by schema and entity name.
+                            BusinessObject boFound = (BusinessObject)removedBusinessObjects[co.BusinessObject.DataObject.Entity.EntitySchemaName + "." + co.BusinessObject.DataObject.Entity.EntityName];
                             if (boFound != null)
                             {
                                 // restore the collection bo
@@ -542,10 +542,10 @@ namespace ValtaTo.DataSources
                 if (this.PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("DomainWarnings"));
                 if (this.PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("DomainErrors"));
                 if (this.PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("HasWarningsOrErrors"));
-                // The rebuild flag is cleared even when the build failed or threw, so the next
+                // The rebuild flag is cleared only after a successful build, so the next
                 // call only fakes a completion until a schema object changes or the data source is
                 // refreshed.
-                _businessDomainRebuildReqd = false;
+                _businessDomainRebuildReqd = args == null || !args.BuildSuccessful;
                 this.DomainBuildingInProgress = false;
                 this.DomainBuildingProgress = 0;
                 if (this.PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("BusinessObjectCollection"));
@@ -976,10 +976,10 @@ namespace ValtaTo.DataSources
                         // Find any referenced entities
                         foreach (IEntityField fld in selectedBO.DataObject.Entity.Fields)
                         {
-                            if (fld.IsForeignKey)
+                            if (fld.IsForeignKey && fld.ForeignKeyReference != null)
                             {
-                                // This relies on IncludeReadOnlyReference having set a reference
-                                // on every foreign key field during the last build.
+                                // Only fields that IncludeReadOnlyReference gave a reference
+                                // during the last build are followed.
                                 string thisIsReferencedBOsClassName = fld.ForeignKeyReference.PrimaryKeyBusinessClassName;
                                 IBusinessObject referencedBO = (new List<IBusinessObject>(_businessObjectCollection)).Find(SearchPredicates.BusinessObjectByClassName(thisIsReferencedBOsClassName));
                                 if (referencedBO != null)

@@ -251,8 +251,8 @@ namespace ValtaTo.DataSources
                 return;
 
             // Nothing changed since the last build, so success is reported at once and callers go
-            // on with the existing business objects. The flag starts true and is cleared after
-            // every build whatever its outcome. It is set again only in
+            // on with the existing business objects. The flag starts true and is cleared only
+            // after a successful build. It is set again only in
             // SchemaObject_PropertyChanged.
             if(!_businessDomainRebuildReqd)
             {
@@ -339,7 +339,7 @@ namespace ValtaTo.DataSources
 
             // State is reset before the collection notification and the completion event, so their
             // handlers already see the build as finished.
-            _businessDomainRebuildReqd = false;
+            _businessDomainRebuildReqd = !(buildComplete != null && buildComplete.BuildSuccessful);
             DomainBuildingInProgress = false;
             DomainBuildingProgress = 0;
 
@@ -906,8 +906,8 @@ namespace ValtaTo.DataSources
         /// <summary>
         /// Returns the selected business objects plus the primary key objects their foreign keys
         /// name, each once, in the order met. References are followed one level only, so the
-        /// references of an unselected referenced object are not added. Each foreign key field is
-        /// expected to hold a ForeignKeyReference. The lookup is by class name.
+        /// references of an unselected referenced object are not added. A foreign key field without
+        /// a ForeignKeyReference is passed over. The lookup is by class name.
         /// </summary>
         public List<IBusinessObject> ReferencedBusinessObjectCollection
         {
@@ -924,7 +924,7 @@ namespace ValtaTo.DataSources
 
                         foreach (IEntityField field in bizObj.DataObject.Entity.Fields)
                         {
-                            if (field.IsForeignKey)
+                            if (field.IsForeignKey && field.ForeignKeyReference != null)
                             {
                                 string primaryKeyClass = field.ForeignKeyReference.PrimaryKeyBusinessClassName;
                                 IBusinessObject bizObjPk = new List<IBusinessObject>(_businessObjectCollection).Find(SearchPredicates.BusinessObjectByClassName(primaryKeyClass));

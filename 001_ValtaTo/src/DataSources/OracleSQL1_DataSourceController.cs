@@ -620,7 +620,7 @@ namespace ValtaTo.DataSources
                 OnPropertyChangedEvent(this, new PropertyChangedEventArgs("HasWarningsOrErrors"));
             }
 
-            _businessDomainRebuildReqd = false;
+            _businessDomainRebuildReqd = completeArgs == null || !completeArgs.BuildSuccessful;
             DomainBuildingInProgress = false;
             DomainBuildingProgress = 0;
             if (OnPropertyChangedEvent != null)
@@ -806,7 +806,7 @@ namespace ValtaTo.DataSources
                         alList.Add(bo.ClassName);
                     }
 
-                    completeArgs.BuildSuccessful = true;
+                    completeArgs.BuildSuccessful = (completeArgs.Errors.Count == 0);
 
                 }
                 catch (Exception ex)
@@ -1339,7 +1339,7 @@ namespace ValtaTo.DataSources
                         // also check associated foreign key references                        
                         foreach(IEntityField field in boClass.DataObject.Entity.Fields)
                         {
-                            if (field.IsForeignKey)
+                            if (field.IsForeignKey && field.ForeignKeyReference != null)
                             {
                                 string fkClassName = field.ForeignKeyReference.PrimaryKeyBusinessClassName;
                                 IBusinessObject fkBO =

@@ -464,9 +464,9 @@ namespace ValtaTo.DataSources.SchemaProviders
                     CASE WHEN EXISTS(SELECT *
                     FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS tc
                     INNER JOIN 
-                    (SELECT TABLE_SCHEMA, TABLE_NAME, CONSTRAINT_NAME, COLUMN_NAME 
+                    (SELECT TABLE_SCHEMA, TABLE_NAME, CONSTRAINT_NAME, MAX(COLUMN_NAME) AS COLUMN_NAME 
                     FROM INFORMATION_SCHEMA.KEY_COLUMN_USAGE 
-                    GROUP BY TABLE_SCHEMA, TABLE_NAME, CONSTRAINT_NAME, COLUMN_NAME, CONSTRAINT_SCHEMA 
+                    GROUP BY TABLE_SCHEMA, TABLE_NAME, CONSTRAINT_NAME, CONSTRAINT_SCHEMA 
                     HAVING COUNT(*) = 1) AS kc
                     ON kc.TABLE_SCHEMA = tc.table_schema
                     AND kc.TABLE_NAME = tc.table_name

@@ -368,8 +368,8 @@ namespace ValtaTo.DataSources.SchemaProviders
 
         /// <summary>
         /// Returns one row per foreign-key column in the schema with its referenced table and
-        /// column. UniqueInForeignKeyTable is 1 when that column is also under a UNIQUE constraint
-        /// in its own table.
+        /// column. UniqueInForeignKeyTable is 1 when that column alone is also under a UNIQUE
+        /// constraint in its own table.
         /// </summary>
         private static string GetForeignKeyDetailsSql(string schemaName)
         {
@@ -383,9 +383,9 @@ namespace ValtaTo.DataSources.SchemaProviders
                     CASE WHEN EXISTS(SELECT *
                     FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS tc
                     INNER JOIN 
-                    (SELECT TABLE_SCHEMA, TABLE_NAME, CONSTRAINT_NAME, COLUMN_NAME 
+                    (SELECT TABLE_SCHEMA, TABLE_NAME, CONSTRAINT_NAME, MAX(COLUMN_NAME) AS COLUMN_NAME 
                     FROM INFORMATION_SCHEMA.KEY_COLUMN_USAGE 
-                    GROUP BY TABLE_SCHEMA, TABLE_NAME, CONSTRAINT_NAME, COLUMN_NAME 
+                    GROUP BY TABLE_SCHEMA, TABLE_NAME, CONSTRAINT_NAME 
                     HAVING COUNT(*) = 1) AS kc
                     ON kc.TABLE_SCHEMA = tc.table_schema
                     AND kc.TABLE_NAME = tc.table_name

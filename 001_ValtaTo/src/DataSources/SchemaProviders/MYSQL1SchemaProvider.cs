@@ -477,6 +477,15 @@ CREATE TABLE IF NOT EXISTS `schema`.`identityuserrole`
 PRIMARY KEY(`UserId`, `RoleId`)
 );
 
+CREATE TABLE IF NOT EXISTS `schema`.`identityusertoken` 
+(
+`UserId` INT NOT NULL,
+`LoginProvider` VARCHAR(128) NOT NULL,
+`Name` VARCHAR(128) NOT NULL,
+`Value` LONGTEXT NULL,
+PRIMARY KEY(`UserId`, `LoginProvider`, `Name`)
+);
+
 CREATE TABLE IF NOT EXISTS `schema`.`identityroleclaim` 
 (
 `Id` INT NOT NULL AUTO_INCREMENT,

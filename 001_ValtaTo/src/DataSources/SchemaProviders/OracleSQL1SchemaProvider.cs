@@ -296,9 +296,10 @@ namespace ValtaTo.DataSources.SchemaProviders
                 atc.DATA_LENGTH AS ColumnLength,
                 " + identityField + @"
                 'N' AS IsRowGuidColumn,
-                CASE WHEN (SELECT 1 FROM all_ind_columns aic WHERE aic.table_name =  atc.table_name AND aic.column_name= atc.column_name 
+                CASE WHEN (SELECT 1 FROM all_ind_columns aic WHERE aic.table_owner = atc.owner AND aic.table_name =  atc.table_name AND aic.column_name= atc.column_name 
                 AND NVL((SELECT 1 FROM all_constraints alc  WHERE 
                 alc.index_name = aic.index_name 
+                AND alc.owner = aic.table_owner
                 AND alc.table_name = aic.table_name 
                 AND alc.constraint_type = 'P'),0) <> 0) = 1 THEN 'Y' ELSE 'N' END As IsPrimaryKey,             
                 CASE WHEN (SELECT alcF.constraint_type
@@ -307,12 +308,14 @@ namespace ValtaTo.DataSources.SchemaProviders
                        ON alcF.constraint_name = cols.constraint_name
                       AND alcF.owner = cols.owner
                 WHERE alcF.constraint_name = cols.constraint_name
+                      AND alcF.owner = atc.OWNER
                       AND alcF.table_name = atc.TABLE_NAME
                       AND alcF.constraint_type = 'R'
                       AND cols.column_name = atc.COLUMN_NAME AND ROWNUM = 1) = 'R' THEN 'Y' ELSE 'N' END As IsForeignKey,                  
-                CASE WHEN (SELECT 1 FROM all_ind_columns aic WHERE aic.table_name =  atc.table_name AND aic.column_name= atc.column_name 
+                CASE WHEN (SELECT 1 FROM all_ind_columns aic WHERE aic.table_owner = atc.owner AND aic.table_name =  atc.table_name AND aic.column_name= atc.column_name 
                 AND NVL((SELECT 1 FROM all_constraints alc  WHERE 
                 alc.index_name = aic.index_name 
+                AND alc.owner = aic.table_owner
                 AND alc.table_name = aic.table_name 
                 AND (alc.constraint_type = 'U')),0) <> 0) = 1 THEN 'Y' ELSE 'N' END As HasUniqueConstraint
                 
@@ -554,6 +557,35 @@ CREATE TABLE IDENTITY_USER_LOGIN
 , USER_ID NUMBER NOT NULL
 , CONSTRAINT IDENTITY_USER_LOGIN_PK PRIMARY KEY ( LOGIN_PROVIDER, PROVIDER_KEY, USER_ID )
 , CONSTRAINT IDENTITY_USER_LOGIN_FK1 
+FOREIGN KEY (  USER_ID )
+REFERENCES IDENTITY_USER (  USER_ID )
+)
+';
+EXECUTE IMMEDIATE v_sql;
+
+EXCEPTION
+    WHEN OTHERS THEN
+      IF SQLCODE = -955 THEN
+        NULL; -- suppresses ORA-00955 exception
+      ELSE
+       RAISE;
+      END IF;
+END;
+/
+
+DECLARE
+v_sql LONG;
+
+BEGIN
+v_sql:='
+CREATE TABLE IDENTITY_USER_TOKEN 
+(
+  USER_ID NUMBER NOT NULL
+, LOGIN_PROVIDER VARCHAR(128 CHAR) NOT NULL
+, NAME VARCHAR(128 CHAR) NOT NULL
+, VALUE VARCHAR2(1000 CHAR)
+, CONSTRAINT IDENTITY_USER_TOKEN_PK PRIMARY KEY ( USER_ID, LOGIN_PROVIDER, NAME )
+, CONSTRAINT IDENTITY_USER_TOKEN_FK1 
 FOREIGN KEY (  USER_ID )
 REFERENCES IDENTITY_USER (  USER_ID )
 )

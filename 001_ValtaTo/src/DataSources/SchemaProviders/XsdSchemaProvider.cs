@@ -105,7 +105,8 @@ namespace ValtaTo.DataSources.SchemaProviders
         /// <param name="xmlSchemaElement">an xml schema element (e.g. ships-to</param>
         private static void Populate(ref ObservableCollection<ISchemaObject> schemaArray, XmlSchemaElement xmlSchemaElement)
         {
-            if (schemaArray.ToList().Find(c => c.EntityName == xmlSchemaElement.SchemaTypeName.Name) != null) return;
+            // Skipped when its own name, or the name of its declared type, is already listed.
+            if (schemaArray.ToList().Find(c => c.EntityName == xmlSchemaElement.Name || c.EntityName == xmlSchemaElement.SchemaTypeName.Name) != null) return;
 
             var schemaObject = new SchemaObject();
 

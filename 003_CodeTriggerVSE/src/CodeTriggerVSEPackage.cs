@@ -414,12 +414,9 @@ namespace CodeTriggerVSE
                     // Restore copies each .bak over its original, then deletes the .bak. A second
                     // restore therefore has nothing to copy, and File.Delete on a missing file
                     // does nothing.
-                    try { System.IO.File.Copy(string.Concat(path, @"\Web.config.bak"), string.Concat(path, @"\Web.config"), true); } catch { }
-                    try { System.IO.File.Copy(string.Concat(path, @"\App.config.bak"), string.Concat(path, @"\App.config"), true); } catch { }
-                    try { System.IO.File.Copy(string.Concat(path, @"\ServiceReferences.ClientConfig.bak"), string.Concat(path, @"\ServiceReferences.ClientConfig"), true); } catch { }
-                    try { System.IO.File.Delete(string.Concat(path, @"\Web.config.bak")); } catch { }
-                    try { System.IO.File.Delete(string.Concat(path, @"\App.config.bak")); } catch { }
-                    try { System.IO.File.Delete(string.Concat(path, @"\ServiceReferences.ClientConfig.bak")); } catch { }
+                    try { System.IO.File.Copy(string.Concat(path, @"\Web.config.bak"), string.Concat(path, @"\Web.config"), true); System.IO.File.Delete(string.Concat(path, @"\Web.config.bak")); } catch { }
+                    try { System.IO.File.Copy(string.Concat(path, @"\App.config.bak"), string.Concat(path, @"\App.config"), true); System.IO.File.Delete(string.Concat(path, @"\App.config.bak")); } catch { }
+                    try { System.IO.File.Copy(string.Concat(path, @"\ServiceReferences.ClientConfig.bak"), string.Concat(path, @"\ServiceReferences.ClientConfig"), true); System.IO.File.Delete(string.Concat(path, @"\ServiceReferences.ClientConfig.bak")); } catch { }
                 }
             }
         }
@@ -614,8 +611,8 @@ namespace CodeTriggerVSE
                         // tool are held back per reference. The shell's normal UI comes back
                         // between references.
                         uiService.SuppressUI = true;
-                        uiService.ExecuteCommand(command, "");
-                        uiService.SuppressUI = false;
+                        try { uiService.ExecuteCommand(command, ""); }
+                        finally { uiService.SuppressUI = false; }
                     }
                     break;
                 }

@@ -241,6 +241,13 @@ namespace Tests
 
             Assert.Empty(ds.BusinessObjectCollection);
             Assert.Contains("classes called BOOrders", Assert.Single(ds.DomainErrors));
+            // a failed build is not remembered as done: asked again, it builds and fails again
+            var done = new ManualResetEventSlim();
+            bool rebuilt = true;
+            ds.OnBusinessObjectsRegenerationComplete += (s, e) => { rebuilt = e.BuildSuccessful; done.Set(); };
+            ds.GenerateBusinessObjectsAsync();
+            Assert.True(done.Wait(60000));
+            Assert.False(rebuilt);
         }
 
         [Theory]
@@ -252,7 +259,7 @@ namespace Tests
             using (var c = new MySqlConnection(conn))
             {
                 c.Open();
-                new MySqlCommand("set foreign_key_checks=0; drop table if exists identityuser, identityrole, identityuserclaim, identityuserlogin, identityuserrole, identityroleclaim, identityuserprofile; set foreign_key_checks=1;", c).ExecuteNonQuery();
+                new MySqlCommand("set foreign_key_checks=0; drop table if exists identityuser, identityrole, identityuserclaim, identityuserlogin, identityuserrole, identityusertoken, identityroleclaim, identityuserprofile; set foreign_key_checks=1;", c).ExecuteNonQuery();
             }
             var ds = Controller("shop_identity");
             ds.RunAspIdentitySchemaUpdate(version);
@@ -260,6 +267,7 @@ namespace Tests
 
             Assert.Contains(tables, t => t.Item1 == "shop_identity" && t.Item2 == layoutTable);
             Assert.Equal(1, Scalar(conn, "select count(*) from information_schema.tables where table_schema=@p0 and table_name=@p1", "shop_identity", layoutTable));
+            Assert.All(tables, t => Assert.Equal(1, Scalar(conn, "select count(*) from information_schema.tables where table_schema=@p0 and table_name=@p1", "shop_identity", t.Item2)));
             // user roles (2), claims (1) and logins (1) refer to their users and roles
             Assert.Equal(4, Scalar(conn, "select count(*) from information_schema.referential_constraints where constraint_schema=@p0", "shop_identity"));
         }

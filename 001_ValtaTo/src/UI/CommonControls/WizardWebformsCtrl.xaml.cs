@@ -1,152 +1,203 @@
-using ValtaTo.Common;
 using System;
 using System.Collections.Generic;
-using System.IO;
-
 using System.Linq;
-
-
 using System.Windows;
 using System.Windows.Controls;
+using ValtaTo.Common;
+using ValtaTo.Interfaces;
 
 namespace ValtaTo.UI.CommonControls
 {
     /// <summary>
-    /// Interaction logic for WizardWebformsCtrl1.xaml
+    /// WizardWebformsCtrl orchestrates call between [WizardWebformsCtrl1] and [WizardDataSourceCtrl]
     /// </summary>
-    public sealed partial class WizardWebformsCtrl1 : UserControl
+    public partial class WizardWebformsCtrl : UserControl
     {
-        WizardDataWebforms wizardData;
+        public event EventHandler OnBack;
+        public event EventHandler OnCancel;
+        public event EventHandler OnCreate;
         /// <summary>
-        /// One dialog is reused for every click.
+        /// Set the UI theme
         /// </summary>
-        private System.Windows.Forms.FolderBrowserDialog saveProjectFolderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog(); 
-
-        public WizardWebformsCtrl1()
+        public void SetTheme(Uri theme)
         {
-            InitializeComponent();
-            SubFolderButton.Click += new RoutedEventHandler(subFolderBtnClick);
+            this.ChangeTheme(theme);
         }
 
-        public void Initialize(WizardDataWebforms wizardData)
-        {
-            ClearError();
-            this.wizardData = wizardData;
-            DataContext = wizardData;
-        }
-
-        private void subFolderBtnClick(object sender, RoutedEventArgs e)
-        {
-            // Cleared so the dialog does not open at the previous choice.
-            saveProjectFolderBrowserDialog.SelectedPath = "";
-
-            if (saveProjectFolderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-            {
-                // Stored relative to ProjectRootFolder; a cancelled dialog leaves SubFolder
-                // unchanged.
-                wizardData.SubFolder = FilePathUtilities.GetRootRelativePath(saveProjectFolderBrowserDialog.SelectedPath,wizardData.ProjectRootFolder);
-            }
-        }
-
-        /// <summary>
-        /// Checks run in order and stop at the first failure, leaving its message in ErrorText.
-        /// </summary>
-        public bool Validate()
-        {
-            ClearError();
-
-            // Catches null first, so the later string checks never see it.
-            if (string.IsNullOrEmpty(wizardData.ProjectName))
-            {
-                SetError("Project name required");
-                return false;
-            }
-
-            if (!wizardData.ProjectName.IsValidFilename()) {
-                SetError("Invalid project name");
-                return false;
-            }
-
-            if (wizardData.ProjectName.StartsWithNumber())
-            {
-                SetError("Invalid project name");
-                return false;
-            }
-
-            // Keeps the name from acting as a parent-directory segment in the paths built below.
-            if (wizardData.ProjectName.Contains(".."))
-            {
-                SetError("Invalid project name");
-                return false;
-            }
-
-
-            // ExcludedProjectNames must be set before this runs; a null list throws here.
-            if (ExcludedProjectNames.Contains(wizardData.ProjectName))
-            {
-                SetError("Project name already in use");
-                return false;
-            }
-
-            if (string.IsNullOrEmpty(wizardData.ProjectRootFolder))
-            {
-                SetError("Project location required");
-                return false;
-            }
-
-            string folderPath = wizardData.ProjectWorkingFolder;
-
-            if (!folderPath.IsValidFilePathname())
-            {
-                SetError("Invalid project name or file path");
-                return false;
-            }
-
-
-            
-            string projectPath = folderPath;
-
-            if (wizardData.CreateSolutionFolder)
-            {
-                projectPath += "\\" + wizardData.SafeProjectName;
-            }
-
-            // With folder C:\W and safe name App this checks C:\W\App\App when
-            // CreateSolutionFolder is set, else C:\W\App.
-            DirectoryInfo projectDirectory = new DirectoryInfo(projectPath + "\\" + wizardData.SafeProjectName);
-
-            // An existing folder at the target fails validation rather than being reused.
-            if (projectDirectory.Exists)
-            {
-                SetError(projectDirectory.FullName+" Folder already exists on disk. Please select a different project name/folder");
-                return false;
-            }
-            
-            return true;
-        }
-
-
-        public void SetError(string err)
-        {
-            ErrorText.Text = err;
-        }
-
-        public void ClearError()
-        {
-            ErrorText.Text = "";
-        }
-
-        IList<string> _excludedProjectNames;
-        public IList<string> ExcludedProjectNames
+        public ResourceDictionary ThemeDictionary
         {
             get
             {
-                return _excludedProjectNames;
+                // Index 0 is the empty dictionary declared in the XAML resources. Themes are
+                // swapped inside it, so its place among the merged dictionaries never changes.
+                return this.Resources.MergedDictionaries[0];
+            }
+        }
+        public void ChangeTheme(Uri uri)
+        {
+            // Clearing first keeps a single theme loaded, so keys from an earlier theme cannot
+            // linger.
+            ThemeDictionary.MergedDictionaries.Clear();
+            ThemeDictionary.MergedDictionaries.Add(new ResourceDictionary()
+            {
+                Source = uri
+            });
+        }
+
+        public WizardWebformsCtrl()
+        {
+            InitializeComponent();
+            // The database choices are passed as one string, with entries separated by '|'.
+            DataSourcePage.InitializeDataSourceTypeList("MS SQL SERVER (2005+)|MYSQL 5.5+|ORACLE (11g+)");
+        }
+        public void Initialize(ISolutionSettings solutionSettings, WizardDataWebforms wizardData)
+        {
+            // DataContext must be set before UpdateButtonStatus, because that method casts it to
+            // WizardDataWebforms.
+            this.DataContext = wizardData;
+            WebformsPage.Initialize(wizardData);
+            DataSourcePage.Initialize(solutionSettings, wizardData);
+            // Page detection relies on exactly one page being Visible, so both pages are collapsed
+            // before the first one is shown.
+            ClearDisplayedWizards();
+            ShowWizard(WebformsPage);
+            UpdateButtonStatus();
+        }
+
+        private void CancelBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (OnCancel != null)
+            {
+                OnCancel(this, null);
+            }
+        }
+
+        private void NextBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ShowNextWizard();
+        }
+
+        private void BackBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ShowPrevWizard();
+        }
+
+        private void ClearDisplayedWizards()
+        {
+            this.PageHost.Children.Clear();
+            WebformsPage.Visibility = System.Windows.Visibility.Collapsed;
+            DataSourcePage.Visibility = System.Windows.Visibility.Collapsed;
+        }
+        private void ShowWizard(UserControl ctrlWizard)
+        {
+            // Adding an element that is already a child of the panel would throw, so it is added
+            // only once.
+            if (!this.PageHost.Children.Contains(ctrlWizard))
+            {
+                this.PageHost.Children.Add(ctrlWizard);
+            }
+            ctrlWizard.Visibility = System.Windows.Visibility.Visible;
+        }
+        private void UpdateButtonStatus()
+        {
+            // Both buttons start disabled, so they stay disabled if neither page is visible.
+            this.BackButton.IsEnabled = false;
+            this.NextButton.IsEnabled = false;
+            this.NextButton.Content = "Next";
+            // Hidden rather than Collapsed keeps the button's space in the row.
+            this.NextButton.Visibility = ((WizardDataWebforms)this.DataContext).IsWizardAvailable ? Visibility.Visible : Visibility.Hidden;
+
+            if (WebformsPage.Visibility == System.Windows.Visibility.Visible)
+            {
+                // Back on the first page is shown only when a host handles OnBack.
+                if (IsWrapped)
+                {
+                    this.BackButton.IsEnabled = true;
+                    this.BackButton.Visibility = System.Windows.Visibility.Visible;
+                }
+                else
+                {
+                    this.BackButton.IsEnabled = false;
+                    this.BackButton.Visibility = System.Windows.Visibility.Collapsed;
+                }
+                this.NextButton.Content = "Next";
+                this.NextButton.IsEnabled = true;
+            }
+            else if (DataSourcePage.Visibility == System.Windows.Visibility.Visible)
+            {
+                this.BackButton.IsEnabled = true;
+                this.BackButton.Visibility = System.Windows.Visibility.Visible;
+                this.NextButton.Content = "Create";
+                this.NextButton.IsEnabled = true;
+            }
+        }
+        private void ShowNextWizard()
+        {
+            if (WebformsPage.Visibility == System.Windows.Visibility.Visible)
+            {
+                if (WebformsPage.Validate())
+                {
+                    ClearDisplayedWizards();
+                    ShowWizard(DataSourcePage);
+                    UpdateButtonStatus();
+                    // Returning here stops the data source check below from seeing the page just
+                    // shown and firing OnCreate on the same click.
+                    return;
+                }
+            }
+            if (DataSourcePage.Visibility == System.Windows.Visibility.Visible)
+            {
+                if (DataSourcePage.Validate())
+                {
+                    if (OnCreate != null)
+                    {
+                        OnCreate(this, null);
+                    }
+                }
+            }
+        }
+        private void ShowPrevWizard()
+        {
+            if (WebformsPage.Visibility == System.Windows.Visibility.Visible)
+            {
+                // On the first page, Back leaves the control through OnBack. When the control is
+                // not wrapped, nothing happens.
+                if (OnBack != null && IsWrapped)
+                {
+                    OnBack(this, null);
+                    return;
+                }
+            }
+            if (DataSourcePage.Visibility == System.Windows.Visibility.Visible)
+            {
+                ClearDisplayedWizards();
+                ShowWizard(WebformsPage);
+                UpdateButtonStatus();
+            }
+        }
+
+        public IList<string> ExcludedProjectNames
+        {
+            set
+            {
+                WebformsPage.ExcludedProjectNames = value;
+            }
+        }
+        private bool isWrapped;
+        /// <summary>
+        /// UpdateButtonStatus reads this during Initialize, so set it first for Back to appear on
+        /// the opening page.
+        /// </summary>
+        public bool IsWrapped
+        {
+            get
+            {
+                return isWrapped;
             }
             set
             {
-                _excludedProjectNames = value;
+                isWrapped = value;
             }
-       }
+        }
     }
 }

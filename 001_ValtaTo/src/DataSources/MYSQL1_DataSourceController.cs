@@ -339,7 +339,7 @@ namespace ValtaTo.DataSources
 
             // State is reset before the collection notification and the completion event, so their
             // handlers already see the build as finished.
-            _businessDomainRebuildReqd = !(buildComplete != null && buildComplete.BuildSuccessful);
+            _businessDomainRebuildReqd = buildComplete == null || !buildComplete.BuildSuccessful;
             DomainBuildingInProgress = false;
             DomainBuildingProgress = 0;
 

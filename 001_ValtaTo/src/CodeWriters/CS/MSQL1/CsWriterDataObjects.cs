@@ -1628,7 +1628,7 @@ namespace ValtaTo.CodeWriters.CS.MSQL1
 				idoStreamW.WriteLine("\t\t{");
 				idoStreamW.WriteLine("\t\t\tstring quote = \"\";");
 				idoStreamW.WriteLine("\t\t\tstring propValue = Formatter != null ? Formatter(PropertyValue) : PropertyValue.ToString();");
-				idoStreamW.WriteLine("\t\t\tpropValue = propValue.Replace(\"\\\"\", \"'\");");
+				idoStreamW.WriteLine("\t\t\tpropValue = propValue.Replace(\"'\", \"''\").Replace(\"\\\"\", \"'\");");
 				idoStreamW.WriteLine("\t\t\treturn \"[\" + PropertyName.Replace(\"]\", \"]]\") + \"] IN (\" + quote + propValue + quote + \")\";");
 				idoStreamW.WriteLine("\t\t}");
 				idoStreamW.WriteLine("\t}");

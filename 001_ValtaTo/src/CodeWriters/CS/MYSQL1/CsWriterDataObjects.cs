@@ -2180,6 +2180,7 @@ namespace ValtaTo.CodeWriters.CS.MYSQL1
 				csCodeStreamWriter.WriteLine(@"		{");
 				csCodeStreamWriter.WriteLine("\t\t\tstring quote = \"\";");
 				csCodeStreamWriter.WriteLine(@"			string propValue = Formatter != null ? Formatter(PropertyValue) : PropertyValue.ToString();");
+				csCodeStreamWriter.WriteLine(escapeValueLine);
 				csCodeStreamWriter.WriteLine("\t\t\tpropValue = propValue.Replace(\"\\\"\", \"'\");");
 				csCodeStreamWriter.WriteLine("\t\t\treturn \"`\" + PropertyName + \"` IN (\" + quote + propValue + quote + \")\";");
 				csCodeStreamWriter.WriteLine(@"		}");

@@ -1781,7 +1781,7 @@ namespace ValtaTo.CodeWriters.CS.OracleSQL1
 				sw.WriteLine("\t\t{");
                 sw.WriteLine("\t\t\tstring quote = \"\";");
                 sw.WriteLine("\t\t\tstring propValue = Formatter != null ? Formatter(PropertyValue) : PropertyValue.ToString();");
-                sw.WriteLine("\t\t\tpropValue = propValue.Replace(\"\\\"\", \"'\");");
+                sw.WriteLine("\t\t\tpropValue = propValue.Replace(\"'\", \"''\").Replace(\"\\\"\", \"'\");");
                 sw.WriteLine("\t\t\treturn \"\" + PropertyName + \" IN (\" + quote + propValue + quote + \")\";");
 				sw.WriteLine("\t\t}");
 				sw.WriteLine("\t}");

@@ -101,6 +101,9 @@ namespace ValtaTo.CodeWriters.CS
 				{
 					reportResultLineDelegate(String.Format("Writing connection_businessbase class...\r\n"));
 					WriteBaseBusinessClass(iDataSource, reportResultLineDelegate, ref arrNewProjectIncludeCompileFiles);
+					// With no interfaces written, the base classes above left out the criteria and expression classes.
+					if (!wInterface || !gInterfaces) { WriteBaseCriteriaClass(iDataSource, reportResultLineDelegate, ref arrNewProjectIncludeCompileFiles); }
+					if (!wInterface || !gInterfaces) { WriteBaseExpressionClass(iDataSource, reportResultLineDelegate, ref arrNewProjectIncludeCompileFiles); }
 				}
 
 			}

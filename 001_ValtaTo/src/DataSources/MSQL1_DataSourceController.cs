@@ -1061,10 +1061,10 @@ namespace ValtaTo.DataSources
                         this.PropertyChanged(this, new PropertyChangedEventArgs("ConnectionStatus"));
                         this.PropertyChanged(this, new PropertyChangedEventArgs("ConnectionStatusDescription"));
                         this.PropertyChanged(this, new PropertyChangedEventArgs("ConnectionStatusInt"));
-
-                        if (this.OnConnectionStatusChanged != null)
-                            this.OnConnectionStatusChanged(this, new PropertyChangedEventArgs("ConnectionStatus"));
                     }
+
+                    if (this.OnConnectionStatusChanged != null)
+                        this.OnConnectionStatusChanged(this, new PropertyChangedEventArgs("ConnectionStatus"));
                 }
             }
         }

@@ -1004,10 +1004,10 @@ namespace ValtaTo.DataSources
                         this.PropertyChanged(this, new PropertyChangedEventArgs("ConnectionStatus"));
                         this.PropertyChanged(this, new PropertyChangedEventArgs("ConnectionStatusDescription"));
                         this.PropertyChanged(this, new PropertyChangedEventArgs("ConnectionStatusInt"));
-
-                        if (OnConnectionStatusChanged != null)
-                            this.OnConnectionStatusChanged(this, new PropertyChangedEventArgs("ConnectionStatus"));
                     }
+
+                    if (OnConnectionStatusChanged != null)
+                        this.OnConnectionStatusChanged(this, new PropertyChangedEventArgs("ConnectionStatus"));
                 }
             }
         }

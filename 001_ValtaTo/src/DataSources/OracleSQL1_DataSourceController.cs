@@ -1433,10 +1433,10 @@ namespace ValtaTo.DataSources
                         OnPropertyChangedEvent(this, new PropertyChangedEventArgs("ConnectionStatus"));
                         OnPropertyChangedEvent(this, new PropertyChangedEventArgs("ConnectionStatusDescription"));
                         OnPropertyChangedEvent(this, new PropertyChangedEventArgs("ConnectionStatusInt"));
-                        if (OnConnectionStatusChangedEvent != null)
-                        {
-                            OnConnectionStatusChangedEvent(this, new PropertyChangedEventArgs("ConnectionStatus"));
-                        }
+                    }
+                    if (OnConnectionStatusChangedEvent != null)
+                    {
+                        OnConnectionStatusChangedEvent(this, new PropertyChangedEventArgs("ConnectionStatus"));
                     }
                 }
             }

@@ -547,10 +547,10 @@ namespace ValtaTo.DataSources
 						PropertyChanged(this, new PropertyChangedEventArgs("ConnectionStatus"));
 						PropertyChanged(this, new PropertyChangedEventArgs("ConnectionStatusDescription"));
 						PropertyChanged(this, new PropertyChangedEventArgs("ConnectionStatusInt"));
-
-						if(OnConnectionStatusChanged != null)
-							OnConnectionStatusChanged(this, new PropertyChangedEventArgs("ConnectionStatus"));
 					}
+
+					if(OnConnectionStatusChanged != null)
+						OnConnectionStatusChanged(this, new PropertyChangedEventArgs("ConnectionStatus"));
 				}
 			}
 		}

@@ -42,8 +42,8 @@ namespace CodeTriggerVSE
     {
         /// <summary>
         /// Holds the UniqueName of every project that fails a strict IsProjectRelevant check.
-        /// Nothing in this class clears it, so such a project is skipped by every later strict and
-        /// non-strict walk while the package stays loaded.
+        /// Nothing in this class clears it, so such a project is skipped by every later strict
+        /// walk while the package stays loaded.
         /// </summary>
         protected ArrayList _listIgnoreProjects = new ArrayList();
 
@@ -633,7 +633,7 @@ namespace CodeTriggerVSE
             catch (Exception) { return false; }
             // ArrayList.Contains compares with string equality, so the cache is case-sensitive on
             // UniqueName.
-            if (_listIgnoreProjects.Contains(project.UniqueName) == true)
+            if (strict == true && _listIgnoreProjects.Contains(project.UniqueName) == true)
                 return false;
             if (strict == true)
             {

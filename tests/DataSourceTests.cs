@@ -103,6 +103,48 @@ namespace Tests
             Assert.EndsWith("END PCUSTOMER;\n/\n--END OF PACKAGE", sql.TrimEnd());
         }
 
+        /// <summary>The generated IN criterion's SQL for a listed value that holds a quote.</summary>
+        static string InSql(Dictionary<string, string> files, string column)
+        {
+            var res = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Data.dll" }) { GenerateInMemory = true },
+                files["DataCriterion.cs"], files["IDataCriterion.cs"]);
+            Assert.False(res.Errors.HasErrors, string.Join("\n", res.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
+            Type inType = res.CompiledAssembly.GetType("Shop.Data.DataCriterionIn", true);
+            object criterion = Activator.CreateInstance(inType);
+            inType.GetProperty("PropertyName").SetValue(criterion, column);
+            inType.GetProperty("PropertyValue").SetValue(criterion, "\"O'Brien\",\"Ann\"");
+            return (string)inType.GetMethod("ToSql").Invoke(criterion, null);
+        }
+
+        [Fact]
+        public void InCriterionDoublesAQuoteInsideAListedValue()
+        {
+            var sc = new MSQL1FieldTypeConverter { ServerVersionMacro = 13 };
+            var sqlServer = new MSQL1_DataSourceController(NewRoot(), new GeneralSettings2(), sc);
+            AddObject(sqlServer, sc, "dbo", "Customer", F(sc, "customer_id", "int", 10, true), F(sc, "name", "nvarchar", 50));
+            Assert.Equal("[name] IN ('O''Brien','Ann')", InSql(Write(sqlServer, new SqlDataObjects(new SpWriter())), "name"));
+
+            var oc = new OracleSQL1FieldTypeConverter { ServerVersionMacro = 12 };
+            var oracle = new OracleSQL1_DataSourceController(NewRoot(), new GeneralSettings2(), oc);
+            AddObject(oracle, oc, "SHOP", "CUSTOMER", F(oc, "CUSTOMER_ID", "NUMBER", 10, true), F(oc, "NAME", "NVARCHAR2", 50));
+            Assert.Equal("NAME IN ('O''Brien','Ann')", InSql(Write(oracle, new OracleDataObjects(new OracleSpWriter())), "NAME"));
+        }
+
+        [Fact]
+        public void ConnectionStatusChangeIsToldToItsOwnListenersAlone()
+        {
+            var sources = new IDataSource[] { new MSQL1_DataSourceController(NewRoot(), new GeneralSettings2(), new MSQL1FieldTypeConverter()),
+                new OracleSQL1_DataSourceController(NewRoot(), new GeneralSettings2(), new OracleSQL1FieldTypeConverter()),
+                new MYSQL1_DataSourceController(NewRoot(), new GeneralSettings2(), null), XmlSource() };
+            foreach (IDataSource ds in sources)
+            {
+                int told = 0;
+                ds.OnConnectionStatusChanged += (s, e) => told++;
+                ds.ConnectionStatus = ValtaTo.Enums.ConnectionStatus.Successful;
+                Assert.True(told == 1, ds.GetType().Name);
+            }
+        }
+
         static XmlFile_DataSourceController XmlSource(bool xsd = true)
         {
             return new XmlFile_DataSourceController(NewRoot(), new GeneralSettings2(), null) { XmlNetworkFileName = Data("orders.xml"), XsdSchemaFileAvailable = xsd, XsdSchemaFileName = Data("orders.xsd") };

@@ -133,7 +133,27 @@ namespace Tests
             Assert.Empty(Files(shop, "*.sql"));
             Assert.Contains("RepositoryFactory.cs", Files(shop, "*.cs"));
             Assert.Contains("InlineProcs", File.ReadAllText(Path.Combine(shop, "Inline", "Implementation", "DAOOrders.cs")));
-            Compile(Path.Combine(shop, "Inline", "Inline.csproj"));
+            string dll = Compile(Path.Combine(shop, "Inline", "Inline.csproj"));
+
+            // the generated IN criterion keeps a quote inside a listed value: the query runs and finds Ann
+            Type inType = System.Reflection.Assembly.LoadFrom(dll).GetType("ShopInline.Data.DataCriterionIn", true);
+            object criterion = Activator.CreateInstance(inType);
+            inType.GetProperty("PropertyName").SetValue(criterion, "name");
+            inType.GetProperty("PropertyValue").SetValue(criterion, "\"O'Brien\",\"Ann\"");
+            Assert.Equal(1, Scalar(ShopConnection, "select count(*) from customer where " + inType.GetMethod("ToSql").Invoke(criterion, null)));
+        }
+
+        [Fact]
+        public void InlineSqlRepositoryVariant_ImplementationOnly_WritesTheCriteriaClasses()
+        {
+            string shop = CopyShop(), cdp = Path.Combine(shop, "Shop.cdp");
+            File.WriteAllText(cdp, File.ReadAllText(cdp).Replace("<bo_classnamespace>ShopInline.Business", "<bo_interfacescope>False</bo_interfacescope><bo_classnamespace>ShopInline.Business"));
+            RunExample(cdp, "ShopInline");
+
+            string[] files = Files(Path.Combine(shop, "Inline", "Implementation"), "*.cs");
+            Assert.Contains("BOCustomer.cs", files);
+            Assert.Contains("Criteria.cs", files);
+            Assert.Contains("CriteriaExpression.cs", files);
         }
 
         [Fact]

@@ -109,7 +109,12 @@ namespace Tests
             var res = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(new System.CodeDom.Compiler.CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Data.dll" }) { GenerateInMemory = true },
                 files["DataCriterion.cs"], files["IDataCriterion.cs"]);
             Assert.False(res.Errors.HasErrors, string.Join("\n", res.Errors.Cast<System.CodeDom.Compiler.CompilerError>()));
-            Type inType = res.CompiledAssembly.GetType("Shop.Data.DataCriterionIn", true);
+            return InSql(res.CompiledAssembly.GetType("Shop.Data.DataCriterionIn", true), column);
+        }
+
+        /// <summary>What a compiled DataCriterionIn gives for the listed values "O'Brien" and "Ann".</summary>
+        internal static string InSql(Type inType, string column)
+        {
             object criterion = Activator.CreateInstance(inType);
             inType.GetProperty("PropertyName").SetValue(criterion, column);
             inType.GetProperty("PropertyValue").SetValue(criterion, "\"O'Brien\",\"Ann\"");

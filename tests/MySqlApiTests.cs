@@ -136,11 +136,8 @@ namespace Tests
             string dll = Compile(Path.Combine(shop, "Inline", "Inline.csproj"));
 
             // the generated IN criterion keeps a quote inside a listed value: the query runs and finds Ann
-            Type inType = System.Reflection.Assembly.LoadFrom(dll).GetType("ShopInline.Data.DataCriterionIn", true);
-            object criterion = Activator.CreateInstance(inType);
-            inType.GetProperty("PropertyName").SetValue(criterion, "name");
-            inType.GetProperty("PropertyValue").SetValue(criterion, "\"O'Brien\",\"Ann\"");
-            Assert.Equal(1, Scalar(ShopConnection, "select count(*) from customer where " + inType.GetMethod("ToSql").Invoke(criterion, null)));
+            string where = DataSourceTests.InSql(System.Reflection.Assembly.LoadFrom(dll).GetType("ShopInline.Data.DataCriterionIn", true), "name");
+            Assert.Equal(1, Scalar(ShopConnection, "select count(*) from customer where " + where));
         }
 
         [Fact]
